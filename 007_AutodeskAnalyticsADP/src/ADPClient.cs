@@ -224,13 +224,13 @@ namespace Autodesk.Analytics.ADP
             // through to File | Read.
             switch (fileAction)
             {
-                case FileOperationEvent.Actions.Open:
+                case FileOperationEvent.Actions.FileOpen:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;
-                case FileOperationEvent.Actions.Read:
+                case FileOperationEvent.Actions.FileRead:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Write;
                     break;
-                case FileOperationEvent.Actions.Close:
+                case FileOperationEvent.Actions.FileClose:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;
                 case FileOperationEvent.Actions.Clone:
@@ -248,7 +248,7 @@ namespace Autodesk.Analytics.ADP
                 case FileOperationEvent.Actions.Update:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Write;
                     break;
-                case FileOperationEvent.Actions.Write:
+                case FileOperationEvent.Actions.FileWrite:
                 default:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;

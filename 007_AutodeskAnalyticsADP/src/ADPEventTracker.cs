@@ -147,7 +147,7 @@ namespace Autodesk.Analytics.ADP
                     client.Start(lifecycle.Product, lifecycle.User, lifecycle.HostInfo);
                     return;
 
-                case ApplicationState.Stop:
+                case ApplicationState.End:
                     TrackLifeCycleEvent(lifecycle, client);
                     client.Stop();
                     break;

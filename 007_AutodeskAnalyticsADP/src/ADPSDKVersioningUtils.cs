@@ -34,8 +34,9 @@ namespace Autodesk.Analytics.ADP
             var type = typeof(ADPClient);
 
             // Going through a Uri and then unescaping turns percent-encoded characters, such as
-            // %20 for a space, back into a plain file system path.
-            var uri = new UriBuilder(type.Assembly.Location);
+            // %20 for a space, back into a plain file system path. The location is made a file
+            // Uri first: a builder given a bare rooted path takes it for a host name on this machine.
+            var uri = new UriBuilder(new Uri(type.Assembly.Location));
 
             var path = Uri.UnescapeDataString(uri.Path);
 

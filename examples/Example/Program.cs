@@ -8,6 +8,7 @@ namespace Example
         private static void Main()
         {
             ValidationExample.Run();
+            AnalyticsExample.Run();
         }
     }
 }

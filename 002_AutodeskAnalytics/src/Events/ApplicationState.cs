@@ -10,5 +10,6 @@ namespace Autodesk.Analytics.Events
         Exception,
         Crash,
         Idle,
+        Import,
     }
 }

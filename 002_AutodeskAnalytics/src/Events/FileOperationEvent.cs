@@ -15,6 +15,11 @@ namespace Autodesk.Analytics.Events
             FileSaveAs,
             FileNew,
             FileDelete,
+            Clone,
+            Export,
+            Import,
+            Create,
+            Update,
         }
 
         public FileOperationEvent()
