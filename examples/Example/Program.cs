@@ -9,6 +9,7 @@ namespace Example
         {
             ValidationExample.Run();
             AnalyticsExample.Run();
+            SyncExample.Run();
         }
     }
 }

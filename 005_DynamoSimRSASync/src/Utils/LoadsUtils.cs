@@ -1,13 +1,8 @@
-using DynamoSimInterfaces.Attributes;
 using DynamoSimInterfaces.Model;
 using DynamoSimInterfaces.Model.AnalyticalObjects;
 using DynamoSimInterfaces.Model.Loads;
-using DynamoSimInterfaces.Model.StructureCore;
-using DynamoSimInterfaces.Model.StructuralCodes;
 using DynamoSimInterfaces.Utils;
-using DynamoSimRSASync.Model;
 using DynamoSimulation.Util.Logger;
-using DynamoSimulationRSAUtils.ExtensionMethods;
 using RobotOM;
 using System;
 using System.Collections.Generic;
