@@ -7,8 +7,12 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>
+    /// The parts' process-wide state: the analytics service, the log and the analysis host, whose
+    /// stand-in process runs while the collection does.
+    /// </summary>
     [CollectionDefinition("Process state", DisableParallelization = true)]
-    public class ProcessState
+    public class ProcessState : ICollectionFixture<HostProcess>
     {
     }
 
