@@ -304,3 +304,208 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class LoadTests(HostProcess host) : HostTests(host)
+    {
+        private static readonly LoadCase Dead = new LoadCase(1, "Dead load", "Dead");
+        private static readonly LoadCase Wind = new LoadCase(2, "Wind X", "Wind");
+
+        private RobotSimpleCase Case(int number) => (RobotSimpleCase)Structure.Cases.Get(number);
+
+        private RobotLoadRecord Record(int loadCase, int number) => (RobotLoadRecord)Case(loadCase).Records.Get(number);
+
+        private void SyncLoads(params IAnalyticalObject[] items)
+        {
+            foreach (var item in items)
+                Engine.LoadsUtils.AddLoadToSync(item);
+            Engine.SyncAll();
+        }
+
+        [Fact]
+        public void CasesAreMadeRenamedAndRemoved()
+        {
+            SyncLoads(Dead, Wind, new LoadCase(3, "Other", "Seismic"));
+            Assert.Equal(IRobotCaseNature.I_CN_PERM, Case(3).Nature);
+            Assert.Equal(("Wind X", IRobotCaseNature.I_CN_WIND), (Case(2).Name, Case(2).Nature));
+
+            SyncLoads(new LoadCase(2, "Taken", "Live"));
+            Assert.Equal((Log.LogType.Warning, 2), (NewLogs.Single().Type, NewLogs.Single().ElementIds.Single()));
+            Assert.Equal("Wind X", Case(2).Name);
+
+            Engine.LoadsUtils.ModifyLoadToSync(new LoadCase(2, "Snow Y", "Snow"));
+            Engine.LoadsUtils.RemoveLoadToSync(Dead);
+            Engine.SyncAll();
+            Assert.Equal(("Snow Y", IRobotCaseNature.I_CN_SNOW), (Case(2).Name, Case(2).Nature));
+            Assert.Equal(0, Structure.Cases.Exist(1));
+        }
+
+        [Fact]
+        public void LoadsBecomeRecordsInIdOrderAndAreRewrittenAndRemoved()
+        {
+            SyncFrame();
+            SyncLoads(Wind,
+                new SurfaceLoad(3, Wind, [P], 0, 2, 0, LoadCoordinateSystemType.Local),
+                new NodalLoad(1, Wind, [N[2], N[3]], 1, 2, 3, 4, 5, 6),
+                new MemberLoad(2, Wind, [B[2]], 0, 0, -2, LoadCoordinateSystemType.GlobalProjected));
+
+            Assert.Equal([IRobotLoadRecordType.I_LRT_NODE_FORCE, IRobotLoadRecordType.I_LRT_BAR_UNIFORM, IRobotLoadRecordType.I_LRT_UNIFORM],
+                Enumerable.Range(1, 3).Select(i => Record(2, i).Type));
+            Assert.Equal([1, 2, 3, 4, 5, 6], Enumerable.Range(0, 6).Select(i => Record(2, 1).GetValue((short)i)));
+            Assert.True(Record(2, 1).Objects.Contains(4));
+            Assert.Equal((-2.0, 0.0, 1.0), (Record(2, 2).GetValue(2), Record(2, 2).GetValue(11), Record(2, 2).GetValue(12)));
+            Assert.Equal((1.0, 0.0), (Record(2, 3).GetValue(11), Record(2, 3).GetValue(12)));
+            Assert.Empty(NewLogs);
+
+            Engine.LoadsUtils.ModifyLoadToSync(new NodalLoad(1, Wind, [N[0]], 1, 2, 3.0004, 4, 5, 9));
+            Engine.LoadsUtils.RemoveLoadToSync(new MemberLoad(2, Wind, [], 0, 0, 0, LoadCoordinateSystemType.Global));
+            Engine.LoadsUtils.RemoveLoadToSync(new SurfaceLoad(3, Wind, [], 0, 0, 0, LoadCoordinateSystemType.Global));
+            Engine.SyncAll();
+            Assert.Equal(1, Case(2).Records.Count);
+            Assert.Equal((3.0, 9.0), (Record(2, 1).GetValue(2), Record(2, 1).GetValue(5)));
+            Assert.Equal((1, true), (Record(2, 1).Objects.Count, Record(2, 1).Objects.Contains(1)));
+        }
+
+        [Fact]
+        public void SelfWeightMakesADeadRecordInAnEmptyCaseElseOverwritesTheFirstOne()
+        {
+            SyncLoads(Dead, Wind, new SelfWeightLoad(1, Dead, 1.5), new NodalLoad(1, Wind, [], 0, 0, 0, 0, 0, 0));
+            Assert.Equal((IRobotLoadRecordType.I_LRT_DEAD, 1.5, -1.0), (Record(1, 1).Type, Record(1, 1).GetValue(3), Record(1, 1).GetValue(2)));
+
+            Case(2).Records.New(IRobotLoadRecordType.I_LRT_DEAD);
+            Engine.LoadsUtils.AddSelfWeightToSync(2, 1.1);
+            Engine.LoadsUtils.AddSelfWeightToSync(1, 2.0);
+            Engine.SyncAll();
+            Assert.Equal(2, Case(2).Records.Count);
+            Assert.Equal(1.1, Record(2, 2).GetValue(3));
+            Assert.Equal((1, 2.0), (Case(1).Records.Count, Record(1, 1).GetValue(3)));
+        }
+
+        [Fact]
+        public void CurrentLoadsListTheHostsSimpleCasesWithTheirRecords()
+        {
+            SyncLoads(Dead, Wind, new SelfWeightLoad(1, Dead, 1), new NodalLoad(1, Wind, [], 0, 0, 0, 0, 0, 0), new NodalLoad(2, Wind, [], 0, 0, 0, 0, 0, 0));
+            var cases = Engine.LoadsUtils.GetCurrentLoads();
+            Assert.Equal([1, 2], cases.Select(c => c.Id));
+            Assert.Equal(("Wind X", 3), (cases[1].CaseName, cases[1].NextLoadId));
+            Assert.Equal([1, 2], cases[1].LoadsList.Select(l => l.Id));
+            Assert.Equal(3, Engine.LoadsUtils.GetNextFreeID()[typeof(ILoadCase)]);
+        }
+
+        [Fact]
+        public void LoadsOfMissingCasesOrRecordsAreLoggedAndTheRestGoesThrough()
+        {
+            SyncLoads(Wind, new NodalLoad(1, Dead, [], 0, 0, 0, 0, 0, 0), new NodalLoad(1, Wind, [], 0, 0, 7, 0, 0, 0));
+            Engine.LoadsUtils.ModifyLoadToSync(new LoadCase(5, "Missing", "Live"));
+            Engine.LoadsUtils.ModifyLoadToSync(new MemberLoad(4, Wind, [], 0, 0, 0, LoadCoordinateSystemType.Global));
+            Engine.LoadsUtils.ModifyLoadToSync(new NodalLoad(1, Wind, [], 0, 0, 8, 0, 0, 0));
+            Engine.SyncAll();
+
+            Assert.Equal(8, Record(2, 1).GetValue(2));
+            Assert.Equal([(Log.LogElementType.NodalLoad, 1), (Log.LogElementType.LoadCase, 5), (Log.LogElementType.UniformMemberLoad, 4)],
+                NewLogs.Select(log => (log.ElementType, log.ElementIds.Single())));
+        }
+    }
+
+    public class ResultTests(HostProcess host) : HostTests(host)
+    {
+        private void StoreResults()
+        {
+            SyncFrame();
+            SyncLoads();
+            var results = Structure.Results;
+            foreach (var loadCase in new[] { 1, 2 })
+            {
+                foreach (var bar in new[] { 1, 2 })
+                {
+                    results.StoreBarValue(bar, loadCase, IRobotExtremeValueType.I_EVT_BAR_MY, 0, bar * loadCase);
+                    results.StoreBarValue(bar, loadCase, IRobotExtremeValueType.I_EVT_BAR_MY, 0.6, -10 * bar * loadCase);
+                    results.StoreBarValue(bar, loadCase, IRobotExtremeValueType.I_EVT_BAR_MY, 1, 0);
+                }
+                results.StoreNodeValue(1, loadCase, IRobotExtremeValueType.I_EVT_NODE_FZ, 10 * loadCase);
+                results.StoreNodeValue(2, loadCase, IRobotExtremeValueType.I_EVT_NODE_FZ, -5 * loadCase);
+                results.StoreNodeValue(2, loadCase, IRobotExtremeValueType.I_EVT_NODE_MY, 7);
+                results.StorePanelValue(1, loadCase, IRobotFeResultType.I_FERT_STRESS_XX, 3, 4 * loadCase);
+                results.StorePanelValue(1, loadCase, IRobotFeResultType.I_FERT_STRESS_XX, 4, -loadCase);
+            }
+        }
+
+        private void SyncLoads()
+        {
+            Engine.LoadsUtils.AddLoadToSync(new LoadCase(1, "Dead", "Dead"));
+            Engine.LoadsUtils.AddLoadToSync(new LoadCase(2, "Live", "Live"));
+            Engine.SyncAll();
+        }
+
+        [Fact]
+        public void ARequestIsCheckedForEveryProblemAtOnce()
+        {
+            SyncFrame();
+            SyncLoads();
+            var error = Assert.Throws<Exception>(() => Engine.ResultUtils.CheckResultsMultipleElementss("XY", [N[0], new Node(9, 0, 0, 0), new Bar(8, N[0], N[1])], ResultCalculationType.Forces, [1, 6]));
+            Assert.Equal([[9], [8], [6], [], []], NewLogs.Select(log => log.ElementIds));
+            Assert.Equal(5, error.Message.Split(Environment.NewLine).Length);
+            Assert.Contains(DynamoSimRSASync.Properties.Resources.Error0013, error.Message);
+
+            Assert.Throws<Exception>(() => Engine.ResultUtils.CheckResultsMultipleElementss(null, [], ResultCalculationType.Forces, []));
+            Assert.Equal(DynamoSimRSASync.Properties.Resources.Error0005, NewLogs.Last().Text.Split(Environment.NewLine)[0]);
+
+            StoreResults();
+            Engine.ResultUtils.CheckResultsMultipleElementss("PanelStress XY", [P], ResultCalculationType.PanelStress, [1]);
+            Assert.Throws<Exception>(() => Engine.ResultUtils.CheckResultsMultipleElementss("PanelSoilReaction X", [P], ResultCalculationType.PanelSoilReaction, [1]));
+        }
+
+        [Fact]
+        public void ExtremesOfNodesBarsAndPanels()
+        {
+            StoreResults();
+            var results = Engine.ResultUtils;
+            Assert.Equal(Tuple.Create(-40.0, 0.6, 2, 2), results.GetElementMaxMinValueWithPosition(ResultValueType.Min, "MY", [B[0], B[1]], [1, 2]));
+            Assert.Equal(Tuple.Create(4.0, 0.0, 2, 2), results.GetElementMaxMinValueWithPosition(ResultValueType.Max, "MY", [B[0], B[1]], [1, 2]));
+            Assert.Equal(20, results.GetElementMaxMinValueWithPosition(ResultValueType.Max, "FZ", [N[0], N[1]], [1, 2]).Item1);
+            Assert.Equal((-10.0, 2), (results.GetElementMaxMinValueWithPosition(ResultValueType.Min, "FZ", [N[0], N[1]], [1, 2]).Item1,
+                results.GetElementMaxMinValueWithPosition(ResultValueType.Min, "FZ", [N[0], N[1]], [1, 2]).Item4));
+            Assert.Equal(Tuple.Create(8.0, 3.0, 1, 2), results.GetElementMaxMinValueWithPosition(ResultValueType.Max, "PanelStress XX", [P], [1, 2]));
+        }
+
+        [Fact]
+        public void ExtremesAlongBarsAreTakenFromElevenSamples()
+        {
+            StoreResults();
+            var found = Engine.ResultUtils.GetElementsMaxMinValuesWithPosition(ResultValueType.Min, "MY", [B[0], B[1], B[2]], [1, 2]);
+            Assert.Equal([(1, 1), (2, 1), (1, 2), (2, 2)], found.Select(r => (r.ObjectId, r.CaseId)));
+            var bar2 = found[3];
+            Assert.Equal(7.0 / 11, bar2.Position, 9);
+            Assert.Equal(-40 + 40 * (7.0 / 11 - 0.6) / 0.4, bar2.Value, 9);
+        }
+
+        [Fact]
+        public void BarValuesAtAPointAreInterpolated()
+        {
+            StoreResults();
+            var results = Engine.ResultUtils;
+            Structure.Results.StoreBarValue(1, 1, IRobotExtremeValueType.I_EVT_BAR_SMAX, 0, 100);
+            Structure.Results.StoreBarValue(1, 1, IRobotExtremeValueType.I_EVT_BAR_UZ, 1, -0.02);
+            Assert.Equal(-4.5, results.GetBarResultsValueAt(ResultCalculationType.Forces, 1, 1, 0.3)["MY"], 9);
+            Assert.Equal(100, results.GetBarResultsValueAt(ResultCalculationType.Stress, 1, 1, 0.3)["Smax"]);
+            Assert.Equal(-0.02, results.GetBarResultsValueAt(ResultCalculationType.Displacement, 1, 1, 0.3)["UZ"]);
+            Assert.Null(results.GetBarResultsValueAt(ResultCalculationType.PanelStress, 1, 1, 0.3));
+        }
+
+        [Fact]
+        public void ReactionsOfOneNodeOrManyNodesAndCases()
+        {
+            StoreResults();
+            var results = Engine.ResultUtils;
+            Assert.Equal((-10.0, 7.0, 0.0), (results.GetNodeReactionsResultsValue(ResultCalculationType.Forces, 2, 2)["FZ"],
+                results.GetNodeReactionsResultsValue(ResultCalculationType.Forces, 2, 2)["MY"], results.GetNodeReactionsResultsValue(ResultCalculationType.Forces, 2, 2)["FX"]));
+
+            var all = results.GetNodeReactionsResultsValues(ResultCalculationType.Forces, [N[0], N[1]], [1, 2], null);
+            Assert.Equal(["FZ", "MY"], all[2][1].Keys);
+            Assert.Equal(20, all[1][2]["FZ"]);
+            var one = results.GetNodeReactionsResultsValues(ResultCalculationType.Forces, [N[1]], [1], "MY");
+            Assert.Equal(["MY"], one[2][1].Keys);
+        }
+    }
+}
