@@ -6,13 +6,9 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Xml.Linq;
-using Dynamo.ViewModels;
-using Dynamo.Graph.Nodes;
 using Dynamo.Core;
 using Dynamo.PackageManager;
-using Dynamo.Graph.Workspaces;
 using Dynamo.Configuration;
-using Dynamo.Utilities;
 
 namespace DynamoSimPluginViewExtension
 {
@@ -56,7 +52,7 @@ namespace DynamoSimPluginViewExtension
             {
                 // Each entry is resolved relative to this assembly's folder; GetFullPath collapses
                 // any ".." segments before the path is stored.
-                var fullpath = Path.GetFullPath(extensionPath + "\\" + item.Value); // we need to merge  extension path with folder subpath 
+                var fullpath = Path.GetFullPath(Path.Combine(extensionPath, item.Value));
                 assemblyPaths.Add(fullpath);
             }
             return assemblyPaths;

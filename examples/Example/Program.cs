@@ -10,6 +10,7 @@ namespace Example
             ValidationExample.Run();
             AnalyticsExample.Run();
             SyncExample.Run();
+            ViewExtensionExample.Run();
         }
     }
 }
