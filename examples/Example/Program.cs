@@ -11,6 +11,7 @@ namespace Example
             AnalyticsExample.Run();
             SyncExample.Run();
             ViewExtensionExample.Run();
+            GeometryExample.Run();
         }
     }
 }
