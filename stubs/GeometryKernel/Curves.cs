@@ -319,18 +319,24 @@ namespace GeometryKernel
 
         public IPolyCurveEntity Join(ICurveEntity curve) => Join([curve]);
 
-        /// <summary>Chains the curves end to end, reversing those that run the other way.</summary>
+        /// <summary>Chains the curves onto either end, reversing those that run the other way.</summary>
         public IPolyCurveEntity Join(ICurveEntity[] curves)
         {
             var chain = Points.ToList();
             var left = curves.Cast<CurveEntity>().ToList();
             while (left.Count > 0)
             {
-                var next = left.FirstOrDefault(c => c.Points[0].DistanceTo(chain[^1]) < Kernel.Tolerance || c.Points[^1].DistanceTo(chain[^1]) < Kernel.Tolerance)
+                bool Meets(CurveEntity c, PointEntity end) => c.Points[0].DistanceTo(end) < Kernel.Tolerance || c.Points[^1].DistanceTo(end) < Kernel.Tolerance;
+                var next = left.FirstOrDefault(c => Meets(c, chain[^1])) ?? left.FirstOrDefault(c => Meets(c, chain[0]))
                     ?? throw new InvalidOperationException("The curves don't meet end to end.");
                 left.Remove(next);
-                var points = next.Points[0].DistanceTo(chain[^1]) < Kernel.Tolerance ? next.Points : next.Points.Reverse().ToArray();
-                chain.AddRange(points.Skip(1));
+                var atEnd = Meets(next, chain[^1]);
+                var end = atEnd ? chain[^1] : chain[0];
+                var points = next.Points[0].DistanceTo(end) < Kernel.Tolerance ? next.Points : next.Points.Reverse().ToArray();
+                if (atEnd)
+                    chain.AddRange(points.Skip(1));
+                else
+                    chain.InsertRange(0, points.Skip(1).Reverse());
             }
             return new CurveEntity(chain, NumberOfCurves + curves.Length);
         }
