@@ -90,6 +90,15 @@ namespace RobotOM
         public RobotResultServer Results { get; } = new RobotResultServer();
         public RobotSelectionFactory Selections { get; }
 
+        /// <summary>The lowest number that none of the given ones takes.</summary>
+        internal static int FreeNumber(ICollection<int> taken)
+        {
+            int number = 1;
+            while (taken.Contains(number))
+                number++;
+            return number;
+        }
+
         public RobotStructureCache CreateCache()
         {
             return new RobotStructureCache();

@@ -129,16 +129,7 @@ namespace RobotOM
             this.structure = structure;
         }
 
-        public int FreeNumber
-        {
-            get
-            {
-                int number = 1;
-                while (cases.ContainsKey(number))
-                    number++;
-                return number;
-            }
-        }
+        public int FreeNumber => RobotStructure.FreeNumber(cases.Keys);
 
         public int Exist(int number)
         {

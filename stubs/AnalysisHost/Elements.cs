@@ -244,16 +244,7 @@ namespace RobotOM
     {
         private readonly SortedDictionary<int, T> items = new SortedDictionary<int, T>();
 
-        public int FreeNumber
-        {
-            get
-            {
-                int number = 1;
-                while (items.ContainsKey(number))
-                    number++;
-                return number;
-            }
-        }
+        public int FreeNumber => RobotStructure.FreeNumber(items.Keys);
 
         public int Exist(int number)
         {

@@ -350,7 +350,10 @@ namespace RobotOM
         public IRobotBarDisplacementServer Displacements { get; }
     }
 
-    public class RobotBarForceData
+    /// <summary>
+    /// Forces and moments along the three axes.
+    /// </summary>
+    public class RobotForceData
     {
         public double FX { get; internal set; }
         public double FY { get; internal set; }
@@ -358,6 +361,10 @@ namespace RobotOM
         public double MX { get; internal set; }
         public double MY { get; internal set; }
         public double MZ { get; internal set; }
+    }
+
+    public class RobotBarForceData : RobotForceData
+    {
     }
 
     public class RobotBarForceServer
@@ -497,14 +504,8 @@ namespace RobotOM
     {
     }
 
-    public class RobotReactionData
+    public class RobotReactionData : RobotForceData
     {
-        public double FX { get; internal set; }
-        public double FY { get; internal set; }
-        public double FZ { get; internal set; }
-        public double MX { get; internal set; }
-        public double MY { get; internal set; }
-        public double MZ { get; internal set; }
     }
 
     public interface IRobotReactionServer
