@@ -16,8 +16,8 @@ namespace Example
             Console.WriteLine("== 002/007 usage analytics ==");
             var ui = new ADPAnalyticsUI();
             Console.WriteLine($"provider available: {ui.IsProviderAvailable()}, dialog shown: {ui.ShowOptInDialog()}");
-            Console.WriteLine($"opted in before answering: {ui.IsOptedIn(2, 10)}");
 #pragma warning disable CS0618
+            Console.WriteLine($"opted in before answering: {ui.IsOptedIn(2, 10)}");
             ui.SetOptedIn(true);
             Console.WriteLine($"opted in after answering yes: {ui.IsOptedIn(2, 10)}");
 #pragma warning restore CS0618
