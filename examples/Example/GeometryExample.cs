@@ -16,7 +16,8 @@ namespace Example
             HostFactory.Factory = new GeometryFactory();
             var line = Curve.Wrap(new CurveEntity(new PointEntity(0, 0, 0), new PointEntity(10, 0, 0)));
             var ell = Curve.Wrap(new CurveEntity(new PointEntity(0, 0, 0), new PointEntity(4, 0, 0), new PointEntity(4, 3, 0)));
-            var square = Curve.Wrap(new CurveEntity(new PointEntity(0, 0, 0), new PointEntity(2, 0, 0), new PointEntity(2, 2, 0), new PointEntity(0, 2, 0), new PointEntity(0, 0, 0)));
+            var square = Curve.Wrap(new CurveEntity(new PointEntity(0, 0, 0), new PointEntity(2, 0, 0), new PointEntity(2, 2, 0)))
+                .Join([Curve.Wrap(new CurveEntity(new PointEntity(2, 2, 0), new PointEntity(0, 2, 0), new PointEntity(0, 0, 0)))]);
 
             Show("line", line);
             Show("L", ell);
@@ -71,7 +72,10 @@ namespace Example
 
             var wall = line.Extrude(Vector.Wrap(new VectorEntity(0, 0, 3)));
             Show("line extruded up 3", wall);
-            Show("square extruded by 1, as a solid by 4", $"{square.Extrude(1)}, {square.ExtrudeAsSolid(4)}");
+            var up = Vector.Wrap(new VectorEntity(0, 0, 2));
+            Show("square", square);
+            Show("square extruded by 1, along (0,0,2), along it by 3", $"{square.Extrude(1)}, {square.Extrude(up)}, {square.Extrude(up, 3)}");
+            Show("square as a solid by 4, along (0,0,2), along it by 3", $"{square.ExtrudeAsSolid(4)}, {square.ExtrudeAsSolid(up)}, {square.ExtrudeAsSolid(up, 3)}");
             Show("square patched", square.Patch());
             Show("square swept along a line, as a solid", $"{square.SweepAsSurface(line)}, {square.SweepAsSolid(Curve.Wrap(new CurveEntity(new PointEntity(0, 0, 0), new PointEntity(0, 0, 2))), false)}");
             Show("L projected down onto the patch", ell.Project(square.Patch(), Vector.Wrap(new VectorEntity(0, 0, -1))));

@@ -128,6 +128,16 @@ namespace Tests
         }
 
         [Fact]
+        public void DisposeEmptiesTheQueuesAndReleasesTheHost()
+        {
+            Engine.ObjectUtils.AddAnalyticalObjectToSync(N[0]);
+            Core.Dispose();
+            Assert.Null(Core.RSAApplication);
+            Engine.SyncAll();
+            Assert.Equal(0, Structure.Nodes.Exist(1));
+        }
+
+        [Fact]
         public void SyncAllJoinsTheMessagesOfTheStepsThatFail()
         {
             Engine.ObjectUtils = null;
