@@ -104,13 +104,13 @@ namespace RobotOM
 
         public RobotObjAttribs Attribs { get; }
 
-        public RobotObjEdgeCollection Edges { get; private set; }
+        public RobotCollection Edges { get; private set; }
 
         /// <summary>One closed edge per contour point: a path from that point to the next.</summary>
         internal void Rebuild()
         {
             var points = ((RobotGeoContour)Geometry).Points;
-            Edges = new RobotObjEdgeCollection(points.Select((p, i) => new RobotObjEdge(p, points[(i + 1) % points.Count])));
+            Edges = new RobotCollection(points.Select((p, i) => new RobotObjEdge(p, points[(i + 1) % points.Count])));
         }
     }
 
@@ -139,48 +139,14 @@ namespace RobotOM
         }
     }
 
-    public class RobotObjEdgeCollection
-    {
-        private readonly List<RobotObjEdge> edges;
-
-        internal RobotObjEdgeCollection(IEnumerable<RobotObjEdge> edges)
-        {
-            this.edges = edges.ToList();
-        }
-
-        public int Count => edges.Count;
-
-        public object Get(int index)
-        {
-            return edges[index - 1];
-        }
-    }
-
     public class RobotObjEdge
     {
         internal RobotObjEdge(RobotGeoPoint3D from, RobotGeoPoint3D to)
         {
-            Path = new RobotGeoPointCollection([from, to]);
+            Path = new RobotCollection([from, to]);
         }
 
-        public RobotGeoPointCollection Path { get; }
-    }
-
-    public class RobotGeoPointCollection
-    {
-        private readonly List<RobotGeoPoint3D> points;
-
-        internal RobotGeoPointCollection(List<RobotGeoPoint3D> points)
-        {
-            this.points = points;
-        }
-
-        public int Count => points.Count;
-
-        public object Get(int index)
-        {
-            return points[index - 1];
-        }
+        public RobotCollection Path { get; }
     }
 
     public class RobotGeoPoint3D

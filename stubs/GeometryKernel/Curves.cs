@@ -37,7 +37,8 @@ namespace GeometryKernel
 
         public bool IsClosed => Points.Length > 2 && Points[0].DistanceTo(Points[^1]) < Kernel.Tolerance;
 
-        public bool IsPlanar => Kernel.PlaneThrough(Points) is var plane && (plane == null ? Kernel.Collinear(Points) : Points.All(p => Kernel.OnPlane(plane, p)));
+        /// <summary>A straight line is planar too, though it lies in no single plane.</summary>
+        public bool IsPlanar => Kernel.PlaneThrough(Points) is not PlaneEntity plane || Points.All(p => Kernel.OnPlane(plane, p));
 
         public IPointEntity StartPoint => Points[0];
 
@@ -71,7 +72,11 @@ namespace GeometryKernel
             return segment < Kernel.Tolerance ? Points[i] : Points[i].Lerp(Points[i + 1], (length - lengths[i]) / segment);
         }
 
-        internal VectorEntity Tangent(double param) => (Points[SegmentAt(Math.Clamp(param, 0, 1) * Length) + 1] - Points[SegmentAt(Math.Clamp(param, 0, 1) * Length)]).Normalized();
+        internal VectorEntity Tangent(double param)
+        {
+            int i = SegmentAt(Math.Clamp(param, 0, 1) * Length);
+            return (Points[i + 1] - Points[i]).Normalized();
+        }
 
         public IPointEntity PointAtParameter(double param) => At(param);
 
