@@ -220,15 +220,15 @@ namespace Autodesk.Analytics.ADP
 
             var core = new Core(null) { Type = Core.TypeEnum.FileAccess };
 
-            // Each action maps to one fixed scope combination; Write and any unlisted action fall
-            // through to File | Read.
+            // Each action maps to one fixed scope combination; any unlisted action falls through to
+            // File | Read.
             switch (fileAction)
             {
                 case FileOperationEvent.Actions.FileOpen:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;
                 case FileOperationEvent.Actions.FileRead:
-                    core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Write;
+                    core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;
                 case FileOperationEvent.Actions.FileClose:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
@@ -249,6 +249,8 @@ namespace Autodesk.Analytics.ADP
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Write;
                     break;
                 case FileOperationEvent.Actions.FileWrite:
+                    core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Write;
+                    break;
                 default:
                     core.Scope = Core.ScopeEnum.File | Core.ScopeEnum.Read;
                     break;

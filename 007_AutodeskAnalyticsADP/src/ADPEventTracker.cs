@@ -156,6 +156,7 @@ namespace Autodesk.Analytics.ADP
                     TrackLifeCycleEvent(lifecycle, client);
                     break;
                 case ApplicationState.Exception:
+                case ApplicationState.Crash:
                     // The crash is reported first, then the lifecycle event while the session is
                     // still open, and only then is the session closed.
                     client.OnCrash();

@@ -35,13 +35,14 @@ namespace Example
             new HeartBeatEvent("machine").Track();
             new HeartBeatEvent("user").Track();
             new FileOperationEvent { FilePath = "model.dyn", FileSize = 2048, FileAction = FileOperationEvent.Actions.FileOpen }.Track();
+            new FileOperationEvent { FilePath = "model.dyn", FileSize = 4096, FileAction = FileOperationEvent.Actions.FileWrite }.Track();
             try
             {
                 throw new InvalidOperationException("example failure");
             }
             catch (Exception ex)
             {
-                Service.TrackException(ex, false);
+                Service.TrackException(ex, true);
             }
             Service.ShutDown();
 

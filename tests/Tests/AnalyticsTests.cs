@@ -83,9 +83,12 @@ namespace Tests
             new HeartBeatEvent("user").Track();
             new FileOperationEvent { FilePath = "a/model.dyn", FileSize = 10, FileAction = FileOperationEvent.Actions.FileOpen }.Track();
             new FileOperationEvent { FilePath = "b.csv", FileSize = 5, FileAction = FileOperationEvent.Actions.Export }.Track();
+            new FileOperationEvent { FilePath = "c.dyn", FileSize = 1, FileAction = FileOperationEvent.Actions.FileRead }.Track();
+            new FileOperationEvent { FilePath = "c.dyn", FileSize = 1, FileAction = FileOperationEvent.Actions.FileWrite }.Track();
 
             Assert.Equal(["DYN.Graph.Run", "DYN.Command.Save", "DYN.Command.ExecutionTime", "DYN.Command.ExecutionTime",
-                "DYN.ScreenView.Library", "DYN.FileOperation.FileOpen", "DYN.FileOperation.Export"], Names(session));
+                "DYN.ScreenView.Library", "DYN.FileOperation.FileOpen", "DYN.FileOperation.Export", "DYN.FileOperation.FileRead",
+                "DYN.FileOperation.FileWrite"], Names(session));
             var run = session.Events[0].Facet<Component>();
             Assert.Equal("3", run.Attributes["Value"]);
             Assert.Equal("Host", run.Attributes["HostName"]);
@@ -98,6 +101,8 @@ namespace Tests
             Assert.Equal(".dyn", files[0].Facet<Content>().ContentType);
             Assert.Equal(10, files[0].Facet<Content>().ContentSize);
             Assert.Equal(Core.ScopeEnum.File | Core.ScopeEnum.CacheLocation, files[1].Scope);
+            Assert.Equal(Core.ScopeEnum.File | Core.ScopeEnum.Read, files[2].Scope);
+            Assert.Equal(Core.ScopeEnum.File | Core.ScopeEnum.Write, files[3].Scope);
         }
 
         [Fact]
@@ -127,13 +132,13 @@ namespace Tests
         }
 
         [Fact]
-        public void AnExceptionIsSentWithItsFramesCutThenTheCrashAndTheSessionEnds()
+        public void AFatalExceptionIsSentWithItsFramesCutThenTheCrashAndTheSessionEnds()
         {
             var session = Start();
             var frames = string.Join(Environment.NewLine, Enumerable.Range(0, 80).Select(i => "at frame " + i));
-            Service.TrackException(new AggregateException(new Exception(frames)), false);
+            Service.TrackException(new AggregateException(new Exception(frames)), true);
 
-            Assert.Equal(["DYN.Exception.Exception", "DYN.ApplicationLifecycle.Exception"], Names(session));
+            Assert.Equal(["DYN.Exception.Exception", "DYN.ApplicationLifecycle.Crash"], Names(session));
             var sent = session.Events[0].Facet<Component>().Attributes["Frames"];
             Assert.Equal(51, sent.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries).Length);
             Assert.Single(session.Crashes);
