@@ -67,6 +67,9 @@ namespace Example
             foreach (var type in sync.ObjectUtils.GetCurrentLabels())
                 Console.WriteLine($"  label type {type.Key}: " + string.Join("; ", type.Value.Select(l => l.Key + " = " + string.Join(",", l.Value))));
             Console.WriteLine($"  bar 3 gamma {((RobotBar)host.Project.Structure.Bars.Get(3)).Gamma}");
+            attributes.RemoveLabel(n[1], 0);
+            sync.SyncAll();
+            Console.WriteLine("  supports after removing node 2's: " + string.Join("; ", sync.ObjectUtils.GetCurrentLabels()[0].Select(l => l.Key + " = " + string.Join(",", l.Value))));
 
             // Load cases and loads.
             var dead = new LoadCase(1, "Self weight", "Dead");
@@ -84,6 +87,7 @@ namespace Example
             loads.ModifyLoadToSync(new LoadCase(2, "Imposed roof", "Snow"));
             loads.ModifyLoadToSync(new NodalLoad(1, live, [n[2]], 0, 0, -12, 0, 0, 0));
             loads.RemoveLoadToSync(new SurfaceLoad(3, live, [panel], 0, 0, 0, LoadCoordinateSystemType.Local));
+            loads.RemoveLoadToSync(new LoadCase(15, "Missing", "Live"));
             sync.SyncAll();
             foreach (var loadCase in loads.GetCurrentLoads())
                 Console.WriteLine($"  case {loadCase.Id} {loadCase.CaseName} {loadCase.CaseNature}: records {string.Join(",", loadCase.LoadsList.Select(l => l.Id))}");

@@ -214,6 +214,7 @@ namespace Tests
         {
             SyncFrame();
             var objects = (DynamoSimRSASync.Utils.ObjectUtils)Engine.ObjectUtils;
+            objects.RemoveAnalyticalObjectToSync(new Panel(5, [N[0], N[1], N[2]]));
             objects.RemoveAnalyticalObjectToSync(new Bar(8, N[0], N[1]));
             objects.RemoveAnalyticalObjectToSync(B[3]);
             objects.ModifyAnalyticalObjectToSync(new Node(9, 1, 1, 1));
@@ -223,6 +224,7 @@ namespace Tests
             Assert.Equal(0, Structure.Bars.Exist(4));
             Assert.Equal(-1, ((RobotNode)Structure.Nodes.Get(1)).Z);
             Assert.Collection(NewLogs,
+                log => Assert.Equal((Log.LogCategory.Sync, Log.LogElementType.Object, 5), (log.Category, log.ElementType, log.ElementIds.Single())),
                 log => Assert.Equal((Log.LogCategory.Sync, Log.LogElementType.Bar, 8), (log.Category, log.ElementType, log.ElementIds.Single())),
                 log => Assert.Equal((Log.LogCategory.Modified, Log.LogElementType.Node, 9), (log.Category, log.ElementType, log.ElementIds.Single())));
 
@@ -254,9 +256,10 @@ namespace Tests
             var refused = NewLogs.Single();
             Assert.Equal((Log.LogElementType.Bar, 1), (refused.ElementType, refused.ElementIds.Single()));
 
-            labels.SetLabel(N[0], 0, "None");
-            labels.SetLabel(P, 12, "None");
+            labels.RemoveLabel(N[0], 0);
+            labels.RemoveLabel(P, 12);
             Engine.SyncAll();
+            Assert.Single(NewLogs);
             Assert.Equal([2, 3, 4, 5], Engine.ObjectUtils.GetCurrentLabels()[0]["Fixed"]);
             Assert.Empty(Engine.ObjectUtils.GetCurrentLabels()[12]);
         }
@@ -284,10 +287,10 @@ namespace Tests
         {
             SyncFrame();
             Engine.AnalyticalAttributesUtils.SetGamma(B[2], 45);
-            Engine.AnalyticalAttributesUtils.SetGamma(new Bar(9, N[0], N[1]), 45);
+            Engine.AnalyticalAttributesUtils.SetGamma(new Bar(9, N[0], N[1]), 30);
             Engine.SyncAll();
             Assert.Equal(45, ((RobotBar)Structure.Bars.Get(3)).Gamma);
-            Assert.Equal([9], NewLogs.Single().ElementIds.Distinct());
+            Assert.Equal([9], NewLogs.Single().ElementIds);
         }
 
         [Fact]
@@ -346,7 +349,9 @@ namespace Tests
 
             Engine.LoadsUtils.ModifyLoadToSync(new LoadCase(2, "Snow Y", "Snow"));
             Engine.LoadsUtils.RemoveLoadToSync(Dead);
+            Engine.LoadsUtils.RemoveLoadToSync(new LoadCase(15, "Missing", "Live"));
             Engine.SyncAll();
+            Assert.Equal([15], NewLogs.Last().ElementIds);
             Assert.Equal(("Snow Y", IRobotCaseNature.I_CN_SNOW), (Case(2).Name, Case(2).Nature));
             Assert.Equal(0, Structure.Cases.Exist(1));
         }
@@ -390,6 +395,11 @@ namespace Tests
             Assert.Equal(2, Case(2).Records.Count);
             Assert.Equal(1.1, Record(2, 2).GetValue(3));
             Assert.Equal((1, 2.0), (Case(1).Records.Count, Record(1, 1).GetValue(3)));
+
+            Engine.LoadsUtils.ModifyLoadToSync(new SelfWeightLoad(1, Dead, 1.6));
+            Engine.SyncAll();
+            Engine.SyncAll();
+            Assert.Equal(1.6, Record(1, 1).GetValue(3));
         }
 
         [Fact]
@@ -463,6 +473,9 @@ namespace Tests
 
             StoreResults();
             Engine.ResultUtils.CheckResultsMultipleElementss("PanelStress XY", [P], ResultCalculationType.PanelStress, [1]);
+            Engine.ResultUtils.CheckResultsMultipleElementss("PanelMoments XY", [P], ResultCalculationType.PanelMoments, [1]);
+            Engine.ResultUtils.CheckResultsMultipleElementss("PanelRotation Z", [P], ResultCalculationType.PanelRotation, [1]);
+            Assert.Throws<Exception>(() => Engine.ResultUtils.CheckResultsMultipleElementss("PanelShearStress XY", [P], ResultCalculationType.PanelShearStress, [1]));
             Assert.Throws<Exception>(() => Engine.ResultUtils.CheckResultsMultipleElementss("PanelSoilReaction X", [P], ResultCalculationType.PanelSoilReaction, [1]));
         }
 

@@ -373,7 +373,6 @@ namespace DynamoSimRSASync.Utils
       if (!this.SyncLabelsDictByNumber.ContainsKey(number))
       {
         this.SyncLabelsDictByNumber.Add(number, new List<IAnalyticalObject>());
-        this.SyncLabelsDictByNumber[number].Add((IAnalyticalObject) item);
       }
       this.SyncLabelsDictByNumber[number].Add((IAnalyticalObject) item);
       return true;
@@ -385,13 +384,13 @@ namespace DynamoSimRSASync.Utils
         return false;
       if (this.SyncLabelsDictByString.ContainsKey(lab_type))
       {
-        // Removal is queued as an empty-name assignment under the same label type. It is applied
+        // Removal is queued as a "None" assignment under the same label type. It is applied
         // later in SyncLabels along with the other names.
-        this.AddIdToLabelName(item, lab_type, "");
+        this.AddIdToLabelName(item, lab_type, "None");
         return true;
       }
       this.SyncLabelsDictByString.Add(lab_type, new Dictionary<string, List<IAnalyticalObject>>());
-      this.AddIdToLabelName(item, lab_type, "");
+      this.AddIdToLabelName(item, lab_type, "None");
       return true;
     }
 

@@ -654,12 +654,11 @@ namespace DynamoSimRSASync.Utils
                 // comparing the selection size with the number requested.
                 List<int> casesId = ElementsToRemove.OfType<ILoadCase>().OrderByDescending(item => item.Id).Select(item => item.Id).ToList();
                 RobotSelection simpleCaseRobotSelection = Helpers.SetCasesSelection(casesId);
-                RSACases.DeleteMany(simpleCaseRobotSelection);
                 if (!(casesId.Count == simpleCaseRobotSelection.Count))
                 {
                     foreach (var id in casesId)
                     {
-                        // Collects ids whose simple case cannot be found after the delete.
+                        // Collects ids whose simple case cannot be found before the delete.
                         if (GetRSASimpleCaseById(id) == null) log.ElementIds.Add(id);
                     }
                     log.Text = Properties.Resources.Error_loadCase_remove;
@@ -668,6 +667,7 @@ namespace DynamoSimRSASync.Utils
                     log.ElementIds.Clear();
                     errors = true;
                 }
+                RSACases.DeleteMany(simpleCaseRobotSelection);
                 foreach (ILoadCase simpleLoadCase in ElementsToAdd.OfType<ILoadCase>().OrderBy(item => item.Id))
                 {
                     if (!CreateSimpleCase(simpleLoadCase, log))
@@ -780,7 +780,7 @@ namespace DynamoSimRSASync.Utils
                 Logger.Instance.AddLog(log);  
                 errors = true;
             }
-            // SelfWeightLoadsToCreate is not cleared here.
+            SelfWeightLoadsToCreate.Clear();
             ElementsToAdd.Clear();
             ElementsToModify.Clear();
             ElementsToRemove.Clear();

@@ -195,6 +195,7 @@ namespace DynamoSimRSASync.Utils
 					error.Text = DynamoSimRSASync.Properties.Resources.Error0030 + " " + DynamoSimRSASync.Properties.Resources.Error0034;
 
 					Util.Logger.Logger.Instance.AddLog(error.Clone() as Util.Logger.Log);
+					error.ElementIds.Clear();
 					errorFound = true;
 				}
 

@@ -202,15 +202,15 @@ namespace DynamoSimRSASync.Utils
                     break;
                 case ResultCalculationType.PanelMembraneFocess:
                 case ResultCalculationType.PanelStress:
-                case ResultCalculationType.PanelShearStress:
+                case ResultCalculationType.PanelMoments:
                     value = IsDirectionXxYyXy(name);
                     break;
-                case ResultCalculationType.PanelRotation:
+                case ResultCalculationType.PanelShearStress:
                 case ResultCalculationType.PanelShearForces:
                     value = IsDirectionXxYy(name);
                     break;
                 case ResultCalculationType.PanelDisplacement:
-                case ResultCalculationType.PanelMoments:
+                case ResultCalculationType.PanelRotation:
                     value = IsDirectionXxYyZ(name);
                     break;
                 case ResultCalculationType.PanelSoilReaction:
