@@ -116,6 +116,7 @@ namespace GeometryKernel
         {
             double low = 0, high = Points[0].DistanceTo(Points[^1]) + Length;
             var found = new List<double>();
+            double[] kept = [];
             for (int iteration = 0; iteration < 100; iteration++)
             {
                 double chord = (low + high) / 2, t = 0;
@@ -128,9 +129,12 @@ namespace GeometryKernel
                 if (double.IsNaN(t) || At(t).DistanceTo(Points[^1]) < chord)
                     high = chord;
                 else
+                {
                     low = chord;
+                    kept = found.ToArray();
+                }
             }
-            return found.ToArray();
+            return kept;
         }
 
         /// <summary>
@@ -142,10 +146,12 @@ namespace GeometryKernel
             const int steps = 400;
             var origin = At(from);
             double previous = from;
-            for (int k = 1; k <= steps; k++)
+            // Distance from a point has no peak inside a straight leg, so the corners are tried too.
+            var trials = Enumerable.Range(1, steps).Select(k => forward ? from + (1 - from) * k / steps : from - from * k / steps)
+                .Concat(lengths.Select(l => l / Length).Where(c => forward ? c > from : c < from));
+            foreach (var t in forward ? trials.Order() : trials.OrderDescending())
             {
-                var t = forward ? from + (1 - from) * k / steps : from - from * k / steps;
-                if (At(t).DistanceTo(origin) >= chord)
+                if (At(t).DistanceTo(origin) >= chord - Kernel.Tolerance)
                 {
                     double low = previous, high = t;
                     for (int i = 0; i < 60; i++)
@@ -166,6 +172,7 @@ namespace GeometryKernel
 
         private double[] LengthParameters(IPointEntity point, double segmentLength)
         {
+            ArgumentOutOfRangeException.ThrowIfNegativeOrZero(segmentLength);
             var from = ParameterAtPoint(point) * Length;
             var first = from - Math.Floor(from / segmentLength + Kernel.Tolerance) * segmentLength;
             var found = new List<double>();
@@ -178,6 +185,7 @@ namespace GeometryKernel
 
         private double[] ChordParameters(IPointEntity point, double chordLength)
         {
+            ArgumentOutOfRangeException.ThrowIfNegativeOrZero(chordLength);
             var from = ParameterAtPoint(point);
             var found = new List<double> { from };
             for (var t = ChordParameter(chordLength, from, true); !double.IsNaN(t); t = ChordParameter(chordLength, t, true))

@@ -11,31 +11,38 @@ namespace GeometryKernel
     {
         internal const double Tolerance = 1e-9;
 
-        /// <summary>The plane through the first three points that don't lie on one line; null when all do.</summary>
+        /// <summary>
+        /// The plane through the first three points that don't lie on one line, its normal on the
+        /// side the whole polyline winds about; null when all points lie on one line.
+        /// </summary>
         internal static PlaneEntity PlaneThrough(IReadOnlyList<PointEntity> points)
         {
+            var winding = Winding(points);
             for (int i = 1; i < points.Count; i++)
                 for (int j = i + 1; j < points.Count; j++)
                 {
                     var normal = (points[i] - points[0]).Cross(points[j] - points[0]);
                     if (normal.Length > 1e-6)
-                        return new PlaneEntity(points[0], normal);
+                        return new PlaneEntity(points[0], winding.Dot(normal) < 0 ? normal * -1 : normal);
                 }
             return null;
+        }
+
+        /// <summary>The sum of the cross products of successive points about the first (Newell's method).</summary>
+        private static VectorEntity Winding(IReadOnlyList<PointEntity> points)
+        {
+            var sum = new VectorEntity(0, 0, 0);
+            for (int i = 0; i < points.Count; i++)
+                sum += (points[i] - points[0]).Cross(points[(i + 1) % points.Count] - points[0]);
+            return sum;
         }
 
         internal static bool Collinear(IReadOnlyList<PointEntity> points) => PlaneThrough(points) == null;
 
         internal static bool OnPlane(PlaneEntity plane, PointEntity point) => Math.Abs((point - plane.Origin).Dot(plane.Normal)) < 1e-6;
 
-        /// <summary>Area of a planar polygon (Newell's method).</summary>
-        internal static double PolygonArea(IReadOnlyList<PointEntity> points)
-        {
-            var sum = new VectorEntity(0, 0, 0);
-            for (int i = 0; i < points.Count; i++)
-                sum += (points[i] - points[0]).Cross(points[(i + 1) % points.Count] - points[0]);
-            return sum.Length / 2;
-        }
+        /// <summary>Area of a planar polygon.</summary>
+        internal static double PolygonArea(IReadOnlyList<PointEntity> points) => Winding(points).Length / 2;
     }
 
     public abstract class SurfaceEntity : ISurfaceEntity
@@ -142,7 +149,9 @@ namespace GeometryKernel
         public ICurveEntity CurveByParameterLineOnSurface(ISurfaceEntity baseSurface, IUVEntity startParams, IUVEntity endParams)
         {
             var surface = (SurfaceEntity)baseSurface;
-            var points = Enumerable.Range(0, Samples + 1).Select(k => k / (double)Samples)
+            // The line is straight between the surface's creases, so they are sampled too.
+            var creases = surface.UBreaks.Select(u => (u - startParams.U) / (endParams.U - startParams.U)).Where(t => t > 0 && t < 1);
+            var points = Enumerable.Range(0, Samples + 1).Select(k => k / (double)Samples).Concat(creases).Order()
                 .Select(t => surface.At(startParams.U + t * (endParams.U - startParams.U), startParams.V + t * (endParams.V - startParams.V)));
             return new CurveEntity(points.ToArray()).Simplify(Kernel.Tolerance);
         }
