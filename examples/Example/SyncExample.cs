@@ -65,11 +65,11 @@ namespace Example
             attributes.SetGamma(bars[2], 90);
             sync.SyncAll();
             foreach (var type in sync.ObjectUtils.GetCurrentLabels())
-                Console.WriteLine($"  label type {type.Key}: " + string.Join("; ", type.Value.Select(l => l.Key + " = " + string.Join(",", l.Value))));
+                Console.WriteLine($"  label type {type.Key}: " + Labels(type.Value));
             Console.WriteLine($"  bar 3 gamma {((RobotBar)host.Project.Structure.Bars.Get(3)).Gamma}");
             attributes.RemoveLabel(n[1], 0);
             sync.SyncAll();
-            Console.WriteLine("  supports after removing node 2's: " + string.Join("; ", sync.ObjectUtils.GetCurrentLabels()[0].Select(l => l.Key + " = " + string.Join(",", l.Value))));
+            Console.WriteLine("  supports after removing node 2's: " + Labels(sync.ObjectUtils.GetCurrentLabels()[0]));
 
             // Load cases and loads.
             var dead = new LoadCase(1, "Self weight", "Dead");
@@ -146,6 +146,8 @@ namespace Example
                 Console.WriteLine($"  node {node.Key} case 2: " + string.Join(", ", node.Value[2].Select(v => v.Key + " " + v.Value)));
             Console.WriteLine($"close: {sync.Close()}, release: {sync.ReleaseAll()}, refresh after release: {sync.RefereshView()}");
         }
+
+        private static string Labels(Dictionary<string, List<int>> labels) => string.Join("; ", labels.Select(l => l.Key + " = " + string.Join(",", l.Value)));
 
         private static string Describe(IAnalyticalObject item)
         {
