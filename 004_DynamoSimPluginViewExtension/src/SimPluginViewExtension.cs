@@ -15,9 +15,9 @@ namespace DynamoSimPluginViewExtension
     public class SimPluginViewExtension : IViewExtension
     {
         /// <summary>
-        /// A new value is produced on every read, so this ID is never stable across calls.
+        /// Made once per instance, so every read gives the same ID.
         /// </summary>
-        public string UniqueId => Guid.NewGuid().ToString();
+        public string UniqueId { get; } = Guid.NewGuid().ToString();
 
         public string Name => "Sim Plugin View Extension";
 

@@ -335,8 +335,10 @@ namespace DynamoSimRSASync
                 RSAApplication = null;
 
                 // The retry is not guarded, so a second failure escapes to the caller as an
-                // exception instead of a false return.
-                return InitRSACore();
+                // exception instead of a false return. A reconnection holds the host as above.
+                connected = InitRSACore();
+                RSAApplication.Interactive = 0;
+                return connected;
             }
         }
 

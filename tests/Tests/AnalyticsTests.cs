@@ -145,6 +145,15 @@ namespace Tests
             Assert.False(session.IsOpen);
         }
 
+        [Fact]
+        public void AfterANonFatalExceptionTheLifecycleStillEndsWhenDisposed()
+        {
+            var lifecycle = new ApplicationLifeCycleEvent(new ProductInfo(), new UserInfo("u1"), new HostContextInfo(), TimeSpan.FromMinutes(30));
+            lifecycle.OnException(new InvalidOperationException(), false);
+            lifecycle.Dispose();
+            Assert.Equal((ApplicationState.End, true), (lifecycle.State, lifecycle.EndedAt.HasValue));
+        }
+
 #pragma warning disable CS0618
         [Fact]
         public void ConsentIsAskedAgainUntilTheUserAnswers()

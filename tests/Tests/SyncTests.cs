@@ -280,6 +280,12 @@ namespace Tests
             Assert.Equal([7], NewLogs.Last().ElementIds);
             Assert.Equal(3, NewLogs.Count);
             Assert.Equal(5, Engine.ObjectUtils.GetCurrentLabels()[0]["Fixed"].Count);
+
+            foreach (var node in N.Append(new Node(7, 0, 0, 0)))
+                labels.RemoveLabel(node, 0);
+            Engine.SyncAll();
+            Assert.Equal([7], NewLogs.Last().ElementIds);
+            Assert.Empty(Engine.ObjectUtils.GetCurrentLabels()[0]);
         }
 
         [Fact]
@@ -400,6 +406,11 @@ namespace Tests
             Engine.SyncAll();
             Engine.SyncAll();
             Assert.Equal(1.6, Record(1, 1).GetValue(3));
+
+            Engine.LoadsUtils.ModifyLoadToSync(new SelfWeightLoad(1, Wind, 1.7));
+            Engine.SyncAll();
+            Assert.Equal((0.0, 0.0), (Record(2, 1).GetValue(2), Record(2, 1).GetValue(3)));
+            Assert.Equal(Log.LogElementType.SelfWeightLoad, NewLogs.Single().ElementType);
         }
 
         [Fact]

@@ -44,7 +44,8 @@ namespace Autodesk.Analytics.Events
 
         public void OnException(Exception ex, bool isFatal)
         {
-            // A fatal exception becomes Crash and closes the uptime span at this moment.
+            // A fatal exception becomes Crash and closes the uptime span at this moment; after a
+            // non-fatal one the application runs on, so the state returns to Start once tracked.
             State = ApplicationState.Exception;
             if (isFatal)
             {
@@ -58,6 +59,8 @@ namespace Autodesk.Analytics.Events
             ev.Track();
 
             Track();
+            if (!isFatal)
+                State = ApplicationState.Start;
         }
 
         public override void Track()
@@ -93,7 +96,7 @@ namespace Autodesk.Analytics.Events
             if (@event is AnalyticsEvent)
                 action = @event.ToString();
             else
-                string.Format("{0}.{1}", @event.Category, @event.Action);
+                action = string.Format("{0}.{1}", @event.Category, @event.Action);
 
             recentEvents.Enqueue(action);
 

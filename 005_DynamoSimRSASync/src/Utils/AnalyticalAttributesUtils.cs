@@ -263,6 +263,12 @@ namespace DynamoSimRSASync.Utils
               }
               log.Text = Resources.Error0040;
             }
+            // As in the single-node path, "None" removes the support label.
+            if (name == "None")
+            {
+              this.RSANodes.RemoveLabel(robotSelection2, IRobotLabelType.I_LT_SUPPORT);
+              break;
+            }
             this.RSANodes.SetLabel(robotSelection2, (IRobotLabelType) labelType, name);
             break;
           case AnalyticalAttributesUtils.ElementType.Panel:
@@ -277,8 +283,7 @@ namespace DynamoSimRSASync.Utils
               }
               log.Text = Resources.Error0042;
             }
-            // Panels, unlike bars and nodes in bulk, treat "None" as removal of the label from the
-            // whole selection.
+            // Panels, like nodes, treat "None" as removal of the label from the whole selection.
             if (name == "None")
             {
               this.RSAObjects.RemoveLabel(robotSelection3, (IRobotLabelType) labelType);

@@ -436,7 +436,7 @@ namespace DynamoSimRSASync.Utils
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(pointLoad.Id, pointLoad.ILoadCase.Id);
             double precition = 0.001;
-            if (loadRecord != null)
+            if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_NODE_FORCE)
             {
                 // The selection is cleared first, so the Contains test below is true for any
                 // listed node and the ids are always written again.
@@ -471,7 +471,7 @@ namespace DynamoSimRSASync.Utils
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(uniformLoad.Id, uniformLoad.ILoadCase.Id);
             // Member loads use a tolerance ten times finer than nodal and surface loads.
             double precition = 0.0001;
-            if (loadRecord != null)
+            if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_BAR_UNIFORM)
             {
 
                 loadRecord.Objects.Clear();
@@ -517,7 +517,7 @@ namespace DynamoSimRSASync.Utils
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(planarLoad.Id, planarLoad.ILoadCase.Id);
             double precition = 0.001;
-            if (loadRecord != null)
+            if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_UNIFORM)
             {
                 loadRecord.Objects.Clear();
                 int[] panelIds = planarLoad.IAnalyticalPanels.Select(item => item.Id).ToArray();
@@ -565,7 +565,7 @@ namespace DynamoSimRSASync.Utils
         private bool ModifySelfWeight(ISelfWeightLoad selfWeightLoad, Log log)
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(selfWeightLoad.Id, selfWeightLoad.ILoadCase.Id);
-            if (loadRecord != null)
+            if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_DEAD)
             {
                 loadRecord.SetValue((short)IRobotLoadRecordParam.I_LRPARAM_SW_DIRECTION, -1);
                 loadRecord.SetValue((short)IRobotLoadRecordParam.I_LRPARAM_SW_COEFFICIENT, selfWeightLoad.FZ);
