@@ -512,11 +512,11 @@ namespace DynamoSimRSASync
         }
 
         /// <summary>
-        /// Named threshold for switching to multi-label sync; only the value is set here.
+        /// Label groups larger than this go through one selection-based call in SyncLabels.
         /// </summary>
         internal const int MinNumberToUseMultiLabelSync = 5;
         /// <summary>
-        /// Named division count; only the value is set here.
+        /// Sample positions along a bar for its results and extremes.
         /// </summary>
         internal const int NumberOfDivisions = 11;
     }

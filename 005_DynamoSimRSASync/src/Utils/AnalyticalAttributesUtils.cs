@@ -439,7 +439,7 @@ namespace DynamoSimRSASync.Utils
             // are set one at a time, which also logs each missing id separately. For example, 6
             // bars sharing a name make one SetLabelsInRSA call, while 5 make five SetLabelInRSA
             // calls.
-            if (this.SyncLabelsDictByString[key1][key2].Count > 5)
+            if (this.SyncLabelsDictByString[key1][key2].Count > SyncRSACore.MinNumberToUseMultiLabelSync)
             {
               flag &= this.SetLabelsInRSA(this.SyncLabelsDictByString[key1][key2].Select<IAnalyticalObject, int>((Func<IAnalyticalObject, int>) (el => el.Id)).ToList<int>(), key1, key2);
             }

@@ -299,11 +299,11 @@ namespace DynamoSimRSASync.Utils
 
             // Positions run as i/11 for i = 0..9 and then 1.0 for the last sample, e.g. 0.0,
             // 0.0909, ..., 0.818, 1.0, so both bar ends are always included.
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < SyncRSACore.NumberOfDivisions; i++)
             {
-                double position = (0.0 + (i * (1.0 / 11.0)));
+                double position = (0.0 + (i * (1.0 / SyncRSACore.NumberOfDivisions)));
                 // Forces the final sample onto the bar end instead of 10/11 ≈ 0.909.
-                if (i == 10)
+                if (i == SyncRSACore.NumberOfDivisions - 1)
                 {
                     position = 1.0;
                 }
@@ -372,7 +372,7 @@ namespace DynamoSimRSASync.Utils
         {
             RobotExtremeParams extremeParams = new RobotExtremeParamsClass
             {
-                BarDivision = 11
+                BarDivision = SyncRSACore.NumberOfDivisions
             };
             extremeParams.Selection.Set(IRobotObjectType.I_OT_BAR, Helpers.SetBarsSelection(ids));
             extremeParams.Selection.Set(IRobotObjectType.I_OT_CASE, Helpers.SetCasesSelection(loadCases));
@@ -388,7 +388,7 @@ namespace DynamoSimRSASync.Utils
         {
             RobotExtremeParams extremeParams = new RobotExtremeParamsClass
             {
-                BarDivision = 11
+                BarDivision = SyncRSACore.NumberOfDivisions
             };
             extremeParams.Selection.Set(IRobotObjectType.I_OT_NODE, Helpers.SetNodesSelection(ids));
             extremeParams.Selection.Set(IRobotObjectType.I_OT_CASE, Helpers.SetCasesSelection(loadCases));
