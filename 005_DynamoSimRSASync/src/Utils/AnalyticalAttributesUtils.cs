@@ -39,7 +39,7 @@ namespace DynamoSimRSASync.Utils
     /// Maps a numeric label type to the kind of element it applies to. Unknown types throw, so
     /// callers must pass only the listed values.
     /// </summary>
-    private AnalyticalAttributesUtils.ElementType LabelTypeToElementType(int labelType)
+    private ElementType LabelTypeToElementType(int labelType)
     {
       switch (labelType)
       {
@@ -47,17 +47,17 @@ namespace DynamoSimRSASync.Utils
         case 1:
         case 2:
         case 15:
-          return AnalyticalAttributesUtils.ElementType.Node;
+          return ElementType.Node;
         case 3:
         case 4:
         case 5:
         case 6:
         case 8:
         case 16:
-          return AnalyticalAttributesUtils.ElementType.Bar;
+          return ElementType.Bar;
         case 11:
         case 12:
-          return AnalyticalAttributesUtils.ElementType.Panel;
+          return ElementType.Panel;
         default:
           throw new ArgumentException(Resources.ErrorInvalidElementType);
       }
@@ -82,7 +82,7 @@ namespace DynamoSimRSASync.Utils
     private void AddIdToLabelName(List<IAnalyticalObject> items, int labelType, string name)
     {
       if (this.SyncLabelsDictByString[labelType].ContainsKey(name))
-        this.SyncLabelsDictByString[labelType][name].AddRange((IEnumerable<IAnalyticalObject>) items);
+        this.SyncLabelsDictByString[labelType][name].AddRange(items);
       else
         this.SyncLabelsDictByString[labelType].Add(name, items);
     }
@@ -93,7 +93,7 @@ namespace DynamoSimRSASync.Utils
     /// </summary>
     internal bool SetLabelInRSA(int id, int labelType, string name)
     {
-      Log log = new Log(default (Log.LogType), default (Log.LogCategory), Log.LogElementType.None, "", (IEnumerable<int>) null, "");
+      Log log = new Log();
       log.Type = Log.LogType.Error;
       log.Text = "";
       log.Category = Log.LogCategory.Sync;
@@ -101,21 +101,21 @@ namespace DynamoSimRSASync.Utils
       {
         id
       };
-      AnalyticalAttributesUtils.ElementType elementType = this.LabelTypeToElementType(labelType);
+      ElementType elementType = this.LabelTypeToElementType(labelType);
       if (!this.IsAttributesNameAvailableForThisType(name, labelType))
       {
         switch (elementType)
         {
-          case AnalyticalAttributesUtils.ElementType.Node:
-            log.Text = string.Format(Resources.Error0037, (object) name);
+          case ElementType.Node:
+            log.Text = string.Format(Resources.Error0037, name);
             log.ElementType = Log.LogElementType.Node;
             break;
-          case AnalyticalAttributesUtils.ElementType.Bar:
-            log.Text = string.Format(Resources.Error0038, (object) name);
+          case ElementType.Bar:
+            log.Text = string.Format(Resources.Error0038, name);
             log.ElementType = Log.LogElementType.Bar;
             break;
-          case AnalyticalAttributesUtils.ElementType.Panel:
-            log.Text = string.Format(Resources.Error0039, (object) name);
+          case ElementType.Panel:
+            log.Text = string.Format(Resources.Error0039, name);
             log.ElementType = Log.LogElementType.Panel;
             break;
           default:
@@ -127,17 +127,16 @@ namespace DynamoSimRSASync.Utils
       {
         switch (elementType)
         {
-          case AnalyticalAttributesUtils.ElementType.Bar:
+          case ElementType.Bar:
             if (this.RSABars.Exist(id) == 0)
             {
               log.ElementType = Log.LogElementType.Bar;
               log.Text = Resources.Error0041;
               break;
             }
-            IRobotDataObject robotDataObject1 = this.RSABars.Get(id);
-            robotDataObject1.SetLabel((IRobotLabelType) labelType, name);
+            this.RSABars.Get(id).SetLabel((IRobotLabelType) labelType, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Node:
+          case ElementType.Node:
             if (this.RSANodes.Exist(id) == 0)
             {
               log.ElementType = Log.LogElementType.Node;
@@ -151,16 +150,14 @@ namespace DynamoSimRSASync.Utils
             {
               if (this.HasLabel(id, 0) == 1)
               {
-                IRobotDataObject robotDataObject2 = this.RSANodes.Get(id);
-                robotDataObject2.RemoveLabel(IRobotLabelType.I_LT_SUPPORT);
+                this.RSANodes.Get(id).RemoveLabel(IRobotLabelType.I_LT_SUPPORT);
                 break;
               }
               break;
             }
-            IRobotDataObject robotDataObject3 = this.RSANodes.Get(id);
-            robotDataObject3.SetLabel((IRobotLabelType) labelType, name);
+            this.RSANodes.Get(id).SetLabel((IRobotLabelType) labelType, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Panel:
+          case ElementType.Panel:
             if (this.RSAObjects.Exist(id) == 0)
             {
               log.ElementType = Log.LogElementType.Panel;
@@ -205,25 +202,25 @@ namespace DynamoSimRSASync.Utils
     /// </summary>
     internal bool SetLabelsInRSA(List<int> ids, int labelType, string name)
     {
-      Log log = new Log(default (Log.LogType), default (Log.LogCategory), Log.LogElementType.None, "", (IEnumerable<int>) null, "");
+      Log log = new Log();
       log.Type = Log.LogType.Error;
       log.Category = Log.LogCategory.Sync;
-      AnalyticalAttributesUtils.ElementType elementType = this.LabelTypeToElementType(labelType);
+      ElementType elementType = this.LabelTypeToElementType(labelType);
       if (!this.IsAttributesNameAvailableForThisType(name, labelType))
       {
         switch (elementType)
         {
-          case AnalyticalAttributesUtils.ElementType.Node:
+          case ElementType.Node:
             log.ElementType = Log.LogElementType.Node;
-            log.Text = string.Format(Resources.Error0037, (object) name);
+            log.Text = string.Format(Resources.Error0037, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Bar:
+          case ElementType.Bar:
             log.ElementType = Log.LogElementType.Bar;
-            log.Text = string.Format(Resources.Error0038, (object) name);
+            log.Text = string.Format(Resources.Error0038, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Panel:
+          case ElementType.Panel:
             log.ElementType = Log.LogElementType.Panel;
-            log.Text = string.Format(Resources.Error0039, (object) name);
+            log.Text = string.Format(Resources.Error0039, name);
             break;
           default:
             log.Text = Resources.ErrorInvalidElementType;
@@ -235,11 +232,11 @@ namespace DynamoSimRSASync.Utils
       {
         switch (elementType)
         {
-          case AnalyticalAttributesUtils.ElementType.Bar:
-            RobotSelection robotSelection1 = this.Helpers.SetBarsSelection(ids);
+          case ElementType.Bar:
+            RobotSelection barSelection = this.Helpers.SetBarsSelection(ids);
             // A count mismatch means some ids did not resolve to elements. Each id is then
             // rechecked with Exist to list exactly the missing ones.
-            if (robotSelection1.Count != ids.Count)
+            if (barSelection.Count != ids.Count)
             {
               log.ElementType = Log.LogElementType.Bar;
               foreach (int id in ids)
@@ -249,11 +246,11 @@ namespace DynamoSimRSASync.Utils
               }
               log.Text = Resources.Error0041;
             }
-            this.RSABars.SetLabel(robotSelection1, (IRobotLabelType) labelType, name);
+            this.RSABars.SetLabel(barSelection, (IRobotLabelType) labelType, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Node:
-            RobotSelection robotSelection2 = this.Helpers.SetNodesSelection(ids);
-            if (robotSelection2.Count != ids.Count)
+          case ElementType.Node:
+            RobotSelection nodeSelection = this.Helpers.SetNodesSelection(ids);
+            if (nodeSelection.Count != ids.Count)
             {
               log.ElementType = Log.LogElementType.Node;
               foreach (int id in ids)
@@ -266,14 +263,14 @@ namespace DynamoSimRSASync.Utils
             // As in the single-node path, "None" removes the support label.
             if (name == "None")
             {
-              this.RSANodes.RemoveLabel(robotSelection2, IRobotLabelType.I_LT_SUPPORT);
+              this.RSANodes.RemoveLabel(nodeSelection, IRobotLabelType.I_LT_SUPPORT);
               break;
             }
-            this.RSANodes.SetLabel(robotSelection2, (IRobotLabelType) labelType, name);
+            this.RSANodes.SetLabel(nodeSelection, (IRobotLabelType) labelType, name);
             break;
-          case AnalyticalAttributesUtils.ElementType.Panel:
-            RobotSelection robotSelection3 = this.Helpers.SetObjectsSelection(ids);
-            if (robotSelection3.Count != ids.Count)
+          case ElementType.Panel:
+            RobotSelection panelSelection = this.Helpers.SetObjectsSelection(ids);
+            if (panelSelection.Count != ids.Count)
             {
               log.ElementType = Log.LogElementType.Panel;
               foreach (int id in ids)
@@ -286,10 +283,10 @@ namespace DynamoSimRSASync.Utils
             // Panels, like nodes, treat "None" as removal of the label from the whole selection.
             if (name == "None")
             {
-              this.RSAObjects.RemoveLabel(robotSelection3, (IRobotLabelType) labelType);
+              this.RSAObjects.RemoveLabel(panelSelection, (IRobotLabelType) labelType);
               break;
             }
-            this.RSAObjects.SetLabel(robotSelection3, (IRobotLabelType) labelType, name);
+            this.RSAObjects.SetLabel(panelSelection, (IRobotLabelType) labelType, name);
             break;
           default:
             log.Text = Resources.ErrorInvalidElementType;
@@ -316,8 +313,7 @@ namespace DynamoSimRSASync.Utils
       // removal is handled in SetLabelInRSA and SetLabelsInRSA.
       if ((labelType == 0 || labelType == 12) && name == "None")
         return true;
-      List<string> allRsaLabel = this.GetAllRSALabel(labelType);
-      return allRsaLabel.Exists((Predicate<string>) (item => item == name));
+      return this.GetAllRSALabel(labelType).Exists(item => item == name);
     }
 
     public List<string> GetAllRSALabel(int labeltype)
@@ -325,11 +321,8 @@ namespace DynamoSimRSASync.Utils
       List<string> allRsaLabel = new List<string>();
       RobotNamesArray availableNames = this.RSALabels.GetAvailableNames((IRobotLabelType) labeltype);
       // RobotNamesArray is indexed from 1, so the loop runs from 1 through Count inclusive.
-      for (int Index = 1; Index < availableNames.Count + 1; ++Index)
-      {
-        string str = availableNames.Get(Index);
-        allRsaLabel.Add(str);
-      }
+      for (int index = 1; index < availableNames.Count + 1; ++index)
+        allRsaLabel.Add(availableNames.Get(index));
       return allRsaLabel;
     }
 
@@ -379,7 +372,7 @@ namespace DynamoSimRSASync.Utils
       {
         this.SyncLabelsDictByNumber.Add(number, new List<IAnalyticalObject>());
       }
-      this.SyncLabelsDictByNumber[number].Add((IAnalyticalObject) item);
+      this.SyncLabelsDictByNumber[number].Add(item);
       return true;
     }
 
@@ -401,7 +394,7 @@ namespace DynamoSimRSASync.Utils
 
     public List<string> LoadAttributes(List<string> attributesToLoad, int labelType)
     {
-      List<string> stringList = new List<string>();
+      List<string> loadedSections = new List<string>();
       // Only label type 3 is handled. Sections are created as bar-section labels. For any other
       // type an empty list is returned and nothing is created.
       if (labelType == 3)
@@ -414,12 +407,12 @@ namespace DynamoSimRSASync.Utils
           // Names that are not found are left out of the returned list and are not stored.
           if (robotBarSectionData != null && robotBarSectionData.LoadFromDBase(s) != 0)
           {
-            stringList.Add(s);
+            loadedSections.Add(s);
             this.RSALabels.StoreWithName(robotLabel, s);
           }
         }
       }
-      return stringList;
+      return loadedSections;
     }
 
     /// <summary>
@@ -428,29 +421,29 @@ namespace DynamoSimRSASync.Utils
     /// </summary>
     public bool SyncLabels()
     {
-      bool flag = true;
+      bool succeeded = true;
       try
       {
-        foreach (int key1 in this.SyncLabelsDictByString.Keys)
+        foreach (int labelType in this.SyncLabelsDictByString.Keys)
         {
-          foreach (string key2 in this.SyncLabelsDictByString[key1].Keys)
+          foreach (string labelName in this.SyncLabelsDictByString[labelType].Keys)
           {
             // Groups of more than five objects go through one selection-based call; five or fewer
             // are set one at a time, which also logs each missing id separately. For example, 6
             // bars sharing a name make one SetLabelsInRSA call, while 5 make five SetLabelInRSA
             // calls.
-            if (this.SyncLabelsDictByString[key1][key2].Count > SyncRSACore.MinNumberToUseMultiLabelSync)
+            if (this.SyncLabelsDictByString[labelType][labelName].Count > SyncRSACore.MinNumberToUseMultiLabelSync)
             {
-              flag &= this.SetLabelsInRSA(this.SyncLabelsDictByString[key1][key2].Select<IAnalyticalObject, int>((Func<IAnalyticalObject, int>) (el => el.Id)).ToList<int>(), key1, key2);
+              succeeded &= this.SetLabelsInRSA(this.SyncLabelsDictByString[labelType][labelName].Select(el => el.Id).ToList(), labelType, labelName);
             }
             else
             {
-              foreach (IAnalyticalObject analyticalObject in this.SyncLabelsDictByString[key1][key2])
-                flag &= this.SetLabelInRSA(analyticalObject.Id, key1, key2);
+              foreach (IAnalyticalObject analyticalObject in this.SyncLabelsDictByString[labelType][labelName])
+                succeeded &= this.SetLabelInRSA(analyticalObject.Id, labelType, labelName);
             }
           }
         }
-        Log log1 = new Log(default (Log.LogType), default (Log.LogCategory), Log.LogElementType.None, "", (IEnumerable<int>) null, "");
+        Log log = new Log();
         foreach (KeyValuePair<double, List<IAnalyticalObject>> keyValuePair in this.SyncLabelsDictByNumber)
         {
           foreach (IAnalyticalObject analyticalObject in keyValuePair.Value)
@@ -459,7 +452,7 @@ namespace DynamoSimRSASync.Utils
             // into one error that is logged after all values are processed.
             if (this.RSABars.Exist(analyticalObject.Id) == 0)
             {
-              log1.ElementIds.Add(analyticalObject.Id);
+              log.ElementIds.Add(analyticalObject.Id);
             }
             else
             {
@@ -468,31 +461,31 @@ namespace DynamoSimRSASync.Utils
             }
           }
         }
-        if (log1.ElementIds.Count > 0)
+        if (log.ElementIds.Count > 0)
         {
-          log1.Type = Log.LogType.Error;
-          log1.ElementType = Log.LogElementType.Bar;
-          log1.Category = Log.LogCategory.Sync;
-          log1.Text = Resources.Error0041;
-          Logger.Instance.AddLog(log1);
-          flag = false;
+          log.Type = Log.LogType.Error;
+          log.ElementType = Log.LogElementType.Bar;
+          log.Category = Log.LogCategory.Sync;
+          log.Text = Resources.Error0041;
+          Logger.Instance.AddLog(log);
+          succeeded = false;
         }
       }
       catch (Exception ex)
       {
-        Log log2 = new Log(default (Log.LogType), default (Log.LogCategory), Log.LogElementType.None, "", (IEnumerable<int>) null, "");
-        log2.Category = Log.LogCategory.Sync;
-        log2.ElementType = Log.LogElementType.None;
-        log2.Type = Log.LogType.Error;
-        log2.Text = string.Format(Resources.ErrorUnknown, (object) ex.Message, (object) nameof (SyncLabels));
-        Logger.Instance.AddLog(log2);
-        flag = false;
+        Log log = new Log();
+        log.Category = Log.LogCategory.Sync;
+        log.ElementType = Log.LogElementType.None;
+        log.Type = Log.LogType.Error;
+        log.Text = string.Format(Resources.ErrorUnknown, ex.Message, nameof(SyncLabels));
+        Logger.Instance.AddLog(log);
+        succeeded = false;
       }
       // Both queues are emptied even after a failure or exception, so the next sync never
       // re-applies stale assignments.
       this.SyncLabelsDictByNumber.Clear();
       this.SyncLabelsDictByString.Clear();
-      return flag;
+      return succeeded;
     }
 
     /// <summary>
