@@ -65,21 +65,10 @@ namespace RobotOM
         }
     }
 
-    public interface IRobotLoadRecord2
-    {
-        IRobotLoadRecordType Type { get; }
-
-        RobotSelection Objects { get; }
-
-        void SetValue(short index, double value);
-
-        double GetValue(short index);
-    }
-
     /// <summary>
     /// A record: its type, the elements it loads and its values by index.
     /// </summary>
-    public class RobotLoadRecord : IRobotLoadRecord2
+    public class RobotLoadRecord
     {
         private readonly Dictionary<short, double> values = new Dictionary<short, double>();
 

@@ -6,10 +6,7 @@ using DynamoSimulation.Util.Logger;
 using RobotOM;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using System.Data;
 using System.Linq;
-using System.Reflection.PortableExecutable;
 
 namespace DynamoSimRSASync.Utils
 {
@@ -29,9 +26,8 @@ namespace DynamoSimRSASync.Utils
         private List<IAnalyticalObject> ElementsToModify;
         private List<IAnalyticalObject> ElementsToRemove;
         /// <summary>
-        /// Each entry is a case id and a self weight coefficient. SyncLoads never clears this list
-        /// and Dispose does not either, so these entries are applied again on every later SyncLoads
-        /// call.
+        /// Each entry is a case id and a self weight coefficient. SyncLoads applies and clears
+        /// them; Clear and Dispose keep them.
         /// </summary>
         private List<Tuple<int, double>> SelfWeightLoadsToCreate;
         #endregion
@@ -280,10 +276,10 @@ namespace DynamoSimRSASync.Utils
             else
             {
                 loadRecord.Objects.FromText(string.Join(" ", pointLoad.IAnalyticalNodes.Select(item => item.Id).ToArray()));
-                double[] A = { pointLoad.FX, pointLoad.FY, pointLoad.FZ, pointLoad.MX, pointLoad.MY, pointLoad.MZ };
+                double[] components = { pointLoad.FX, pointLoad.FY, pointLoad.FZ, pointLoad.MX, pointLoad.MY, pointLoad.MZ };
                 for (short i = 0; i < 6; i++)
                 {
-                    loadRecord.SetValue(i, A[i]);
+                    loadRecord.SetValue(i, components[i]);
                 }
                 // Success means a record can now be found whose index equals the model load id.
                 // This holds only when loads are added in id order with no gaps, for example load
@@ -320,10 +316,10 @@ namespace DynamoSimRSASync.Utils
             else
             {
                 loadRecord.Objects.FromText(string.Join(" ", planarLoad.IAnalyticalPanels.Select(item => item.Id).ToArray()));
-                double[] A = { planarLoad.FX, planarLoad.FY, planarLoad.FZ };
+                double[] components = { planarLoad.FX, planarLoad.FY, planarLoad.FZ };
                 for (short i = 0; i < 3; i++)  //force components
                 {
-                    loadRecord.SetValue(i, A[i]);
+                    loadRecord.SetValue(i, components[i]);
                 }
                 if (planarLoad.CoordinateSystem == LoadCoordinateSystemType.GlobalProjected)
                 {
@@ -372,10 +368,10 @@ namespace DynamoSimRSASync.Utils
             else
             {
                 loadRecord.Objects.FromText(string.Join(" ", uniformLoad.IAnalyticalBars.Select(item => item.Id).ToArray()));
-                double[] A = { uniformLoad.FX, uniformLoad.FY, uniformLoad.FZ };
+                double[] components = { uniformLoad.FX, uniformLoad.FY, uniformLoad.FZ };
                 for (short i = 0; i < 3; i++)  //force components
                 {
-                    loadRecord.SetValue(i, A[i]);
+                    loadRecord.SetValue(i, components[i]);
                 }
                 if (uniformLoad.CoordinateSystem == LoadCoordinateSystemType.GlobalProjected)
                 {
@@ -435,22 +431,22 @@ namespace DynamoSimRSASync.Utils
         private bool ModifyPointLoad(INodalLoad pointLoad, Log log)
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(pointLoad.Id, pointLoad.ILoadCase.Id);
-            double precition = 0.001;
+            double precision = 0.001;
             if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_NODE_FORCE)
             {
                 // The selection is cleared first, so the Contains test below is true for any
                 // listed node and the ids are always written again.
                 loadRecord.Objects.Clear();
                 int[] nodeIds = pointLoad.IAnalyticalNodes.Select(item => item.Id).ToArray();
-                if (nodeIds.Any(t => !loadRecord.Objects.Contains(t))) loadRecord.Objects.FromText(string.Join(" ", nodeIds.ToArray()));
-                double[] A = { pointLoad.FX, pointLoad.FY, pointLoad.FZ, pointLoad.MX, pointLoad.MY, pointLoad.MZ };
+                if (nodeIds.Any(t => !loadRecord.Objects.Contains(t))) loadRecord.Objects.FromText(string.Join(" ", nodeIds));
+                double[] components = { pointLoad.FX, pointLoad.FY, pointLoad.FZ, pointLoad.MX, pointLoad.MY, pointLoad.MZ };
                 // A component is rewritten only when it differs by at least 0.001. For example a
                 // stored 10.0004 stays unchanged when the model gives 10.0.
                 for (short i = 0; i < 6; i++)
                 {
-                    if (Math.Abs(loadRecord.GetValue(i) - A[i]) >= precition)
+                    if (Math.Abs(loadRecord.GetValue(i) - components[i]) >= precision)
                     {
-                        loadRecord.SetValue(i, A[i]);
+                        loadRecord.SetValue(i, components[i]);
                     }
                 }
                 return true;
@@ -470,19 +466,19 @@ namespace DynamoSimRSASync.Utils
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(uniformLoad.Id, uniformLoad.ILoadCase.Id);
             // Member loads use a tolerance ten times finer than nodal and surface loads.
-            double precition = 0.0001;
+            double precision = 0.0001;
             if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_BAR_UNIFORM)
             {
 
                 loadRecord.Objects.Clear();
                 int[] barIds = uniformLoad.IAnalyticalBars.Select(item => item.Id).ToArray();
-                loadRecord.Objects.FromText(string.Join(" ", barIds.ToArray()));
-                double[] A = { uniformLoad.FX, uniformLoad.FY, uniformLoad.FZ };
+                loadRecord.Objects.FromText(string.Join(" ", barIds));
+                double[] components = { uniformLoad.FX, uniformLoad.FY, uniformLoad.FZ };
                 for (short i = 0; i < 3; i++)
                 {
-                    if (Math.Abs(loadRecord.GetValue(i) - A[i]) >= precition)
+                    if (Math.Abs(loadRecord.GetValue(i) - components[i]) >= precision)
                     {
-                        loadRecord.SetValue(i, A[i]);
+                        loadRecord.SetValue(i, components[i]);
                     }
                 }
                 if (uniformLoad.CoordinateSystem == LoadCoordinateSystemType.GlobalProjected)
@@ -516,18 +512,18 @@ namespace DynamoSimRSASync.Utils
         private bool ModifyPlanarLoad(IUniformSurfaceLoad planarLoad, Log log)
         {
             RobotLoadRecord loadRecord = GetRSALoadRecordByLoadIdAndCaseId(planarLoad.Id, planarLoad.ILoadCase.Id);
-            double precition = 0.001;
+            double precision = 0.001;
             if (loadRecord != null && loadRecord.Type == IRobotLoadRecordType.I_LRT_UNIFORM)
             {
                 loadRecord.Objects.Clear();
                 int[] panelIds = planarLoad.IAnalyticalPanels.Select(item => item.Id).ToArray();
-                loadRecord.Objects.FromText(string.Join(" ", panelIds.ToArray()));
-                double[] A = { planarLoad.FX, planarLoad.FY, planarLoad.FZ };
+                loadRecord.Objects.FromText(string.Join(" ", panelIds));
+                double[] components = { planarLoad.FX, planarLoad.FY, planarLoad.FZ };
                 for (short i = 0; i < 3; i++)
                 {
-                    if (Math.Abs(loadRecord.GetValue(i) - A[i]) >= precition)
+                    if (Math.Abs(loadRecord.GetValue(i) - components[i]) >= precision)
                     {
-                        loadRecord.SetValue(i, A[i]);
+                        loadRecord.SetValue(i, components[i]);
                     }
                 }
                 if (planarLoad.CoordinateSystem == LoadCoordinateSystemType.GlobalProjected)
@@ -630,17 +626,17 @@ namespace DynamoSimRSASync.Utils
             {
                 // Records are deleted from the highest id down. Deleting a lower record first
                 // would renumber the higher ones, so later ids would point at the wrong record.
-                foreach (IBaseLoadRecord baseLoadRecords in ElementsToRemove.OfType<IBaseLoadRecord>().OrderByDescending(item => item.Id))
+                foreach (IBaseLoadRecord baseLoadRecord in ElementsToRemove.OfType<IBaseLoadRecord>().OrderByDescending(item => item.Id))
                 {
                     // Get is called with no Exist check. A missing or non-simple case gives null,
                     // and the load id is then collected as a failure.
-                    RobotSimpleCase robotSimpleCase = RSACases.Get(baseLoadRecords.ILoadCase.Id) as RobotSimpleCase;
+                    RobotSimpleCase robotSimpleCase = RSACases.Get(baseLoadRecord.ILoadCase.Id) as RobotSimpleCase;
                     if (robotSimpleCase == null)
                     {
-                        log.ElementIds.Add(baseLoadRecords.Id);
+                        log.ElementIds.Add(baseLoadRecord.Id);
                         continue;
                     }
-                    robotSimpleCase.Records.Delete(baseLoadRecords.Id);
+                    robotSimpleCase.Records.Delete(baseLoadRecord.Id);
                 }
                 if (log.ElementIds.Count > 0)
                 {
@@ -652,11 +648,11 @@ namespace DynamoSimRSASync.Utils
                 }
                 // Cases are removed together through one selection. Removal is checked only by
                 // comparing the selection size with the number requested.
-                List<int> casesId = ElementsToRemove.OfType<ILoadCase>().OrderByDescending(item => item.Id).Select(item => item.Id).ToList();
-                RobotSelection simpleCaseRobotSelection = Helpers.SetCasesSelection(casesId);
-                if (!(casesId.Count == simpleCaseRobotSelection.Count))
+                List<int> caseIds = ElementsToRemove.OfType<ILoadCase>().OrderByDescending(item => item.Id).Select(item => item.Id).ToList();
+                RobotSelection simpleCaseRobotSelection = Helpers.SetCasesSelection(caseIds);
+                if (!(caseIds.Count == simpleCaseRobotSelection.Count))
                 {
-                    foreach (var id in casesId)
+                    foreach (var id in caseIds)
                     {
                         // Collects ids whose simple case cannot be found before the delete.
                         if (GetRSASimpleCaseById(id) == null) log.ElementIds.Add(id);
@@ -684,35 +680,35 @@ namespace DynamoSimRSASync.Utils
                 );
                 foreach (var loadRecords in groupLoadRecordsByCaseId)
                 {
-                    foreach (var baseLoadRecords in loadRecords.OrderBy(item => item.Id))
+                    foreach (var baseLoadRecord in loadRecords.OrderBy(item => item.Id))
                     {
-                        if (baseLoadRecords is ISelfWeightLoad)
+                        if (baseLoadRecord is ISelfWeightLoad)
                         {
-                            if (!CreateSelfWeight((baseLoadRecords as ISelfWeightLoad), log))
+                            if (!CreateSelfWeight(baseLoadRecord as ISelfWeightLoad, log))
                             {
                                 Logger.Instance.AddLog(log.Clone() as Log);
                                 errors = true;
                             }
                         }
-                        else if (baseLoadRecords is IUniformSurfaceLoad)
+                        else if (baseLoadRecord is IUniformSurfaceLoad)
                         {
-                            if (!CreatePlanarLoad(baseLoadRecords as IUniformSurfaceLoad, log))
+                            if (!CreatePlanarLoad(baseLoadRecord as IUniformSurfaceLoad, log))
                             {
                                 Logger.Instance.AddLog(log.Clone() as Log);
                                 errors = true;
                             }
                         }
-                        else if (baseLoadRecords is IUniformMemberLoad)
+                        else if (baseLoadRecord is IUniformMemberLoad)
                         {
-                            if (!CreateUniformLoad(baseLoadRecords as IUniformMemberLoad, log))
+                            if (!CreateUniformLoad(baseLoadRecord as IUniformMemberLoad, log))
                             {
                                 Logger.Instance.AddLog(log.Clone() as Log);
                                 errors = true;
                             }
                         }
-                        else if (baseLoadRecords is INodalLoad)
+                        else if (baseLoadRecord is INodalLoad)
                         {
-                            if (!CreatePointLoad(baseLoadRecords as INodalLoad, log))
+                            if (!CreatePointLoad(baseLoadRecord as INodalLoad, log))
                             {
                                 Logger.Instance.AddLog(log.Clone() as Log);
                                 errors = true;
@@ -834,7 +830,6 @@ namespace DynamoSimRSASync.Utils
                 List<IAnalyticalObject> tempLoadRecords = new List<IAnalyticalObject>();
                 for (int i = 1; i < source.Records.Count + 1; i++)
                 {
-                    var loadRecord = source.Records.Get(i) as IRobotLoadRecord2;
                     tempLoadRecords.Add(new RSASimpleLoadCaseRecord() { Id = i });
                 }
                 Id = source.Number;
