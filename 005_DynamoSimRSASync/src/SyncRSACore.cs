@@ -131,15 +131,15 @@ namespace DynamoSimRSASync
             // throws.
             if (IsRSARunning())
             {
-                var RSADLL = Assembly.GetExecutingAssembly().Location;
-                var filePath = Path.GetDirectoryName(RSADLL);
+                var assemblyPath = Assembly.GetExecutingAssembly().Location;
+                var assemblyFolder = Path.GetDirectoryName(assemblyPath);
 
                 // The interop library is looked for in an "RSA" subfolder next to this assembly;
                 // if it is not there, nothing is loaded here.
-                var asb = Path.Combine(filePath + "\\RSA", "Interop.RobotOM.dll");
-                if (File.Exists(asb))
+                var interopPath = Path.Combine(assemblyFolder + "\\RSA", "Interop.RobotOM.dll");
+                if (File.Exists(interopPath))
                 {
-                    Assembly.LoadFrom(asb);
+                    Assembly.LoadFrom(interopPath);
                 }
 
             }

@@ -50,7 +50,7 @@ namespace DynamoSimRSASync.Utils
 		/// next free number on the matching Robot server, so new nodes, bars and panels can be
 		/// given ids that are not already used.
 		/// </summary>
-		public Dictionary<Type, int>? GetNextFreeID()
+		public Dictionary<Type, int> GetNextFreeID()
 		{
 			if (!SyncRSACore.IsRSARunning()) return null;
 			return new Dictionary<Type, int>() {
@@ -93,7 +93,7 @@ namespace DynamoSimRSASync.Utils
 				{
 					// Only objects whose main geometry is a contour are returned as panels; other
 					// objects are skipped.
-					if (obj.Main.Geometry is RobotGeoContour compound)
+					if (obj.Main.Geometry is RobotGeoContour)
 					{
 						if (objs.Get(i) is RobotObjObject panel)
 						{
@@ -232,17 +232,17 @@ namespace DynamoSimRSASync.Utils
 				foreach (var node in nodes2add)
 					cache.AddNode(node.Id, node.X, node.Y, node.Z);
 
-				var elements2add = ElementsToAdd.OfType<DynamoSimInterfaces.Model.AnalyticalObjects.IAnalyticalBar>().OrderBy(item => item.Id);
-				foreach (var bar in elements2add)
+				var bars2add = ElementsToAdd.OfType<DynamoSimInterfaces.Model.AnalyticalObjects.IAnalyticalBar>().OrderBy(item => item.Id);
+				foreach (var bar in bars2add)
 					cache.AddBar(bar.Id, bar.IStartNode.Id, bar.IEndNode.Id, "", "", 0);
 
 				// The result lists the numbers that were actually created. Any queued id missing
 				// from it is reported as not added.
 				var result = RSAStructure.ApplyCache(cache);
 
-				// elements2add and nodes2add are lazy queries, so Count() and the loops below run
+				// bars2add and nodes2add are lazy queries, so Count() and the loops below run
 				// the query again.
-				if (result.Bars.Count != elements2add.Count())
+				if (result.Bars.Count != bars2add.Count())
 				{
 					var existingBars = new List<int>();
 
@@ -251,7 +251,7 @@ namespace DynamoSimRSASync.Utils
 						existingBars.Add(result.Bars.Get(i));
 							
 					}
-					foreach (var bar in elements2add)
+					foreach (var bar in bars2add)
 						if (existingBars.IndexOf(bar.Id) < 0) error.ElementIds.Add(bar.Id);
 
 					error.ElementType = Util.Logger.Log.LogElementType.Bar;
@@ -289,10 +289,7 @@ namespace DynamoSimRSASync.Utils
 				// Add objects
 				foreach (var panel in ElementsToAdd.OfType<DynamoSimInterfaces.Model.AnalyticalObjects.IAnalyticalPanel>().OrderBy(item => item.Id))
 				{
-					var arrPoints = new RobotPointsArray()
-					{
-
-					};
+					var arrPoints = new RobotPointsArray();
 					arrPoints.SetSize(panel.IContourNodes.Count);
 
 					int index = 1;

@@ -688,15 +688,15 @@ namespace DynamoSimRSASync.Utils
             // Selected ids are treated as nodes without any type check.
             rrqp.SetParam(IRobotResultParamType.I_RPT_SUPPORT_RESULTS_POSITION, true);
 
-            string[] parameteirs = { "FX", "FY", "FZ", "MX", "MY", "MZ" };
+            string[] parameters = { "FX", "FY", "FZ", "MX", "MY", "MZ" };
 
             if (resultName == null)
             {
-                rrqp.ResultIds.SetSize(parameteirs.Length);
-                for (int i = 0; i < parameteirs.Length; i++)
+                rrqp.ResultIds.SetSize(parameters.Length);
+                for (int i = 0; i < parameters.Length; i++)
                 {
                     // Result id slots are 1-based, so component i goes in slot i + 1.
-                    rrqp.ResultIds.Set(i + 1, (int)NodeExtremeParametersValueType[parameteirs[i]]);
+                    rrqp.ResultIds.Set(i + 1, (int)NodeExtremeParametersValueType[parameters[i]]);
                 }
             }
             else
@@ -719,14 +719,14 @@ namespace DynamoSimRSASync.Utils
                     int cId = Convert.ToInt32(rrr.GetParam(IRobotResultParamType.I_RPT_CASE));
                     if (resultName == null)
                     {
-                        for (int i = 0; i < parameteirs.Length; i++)
+                        for (int i = 0; i < parameters.Length; i++)
                         {
-                            int index = (int)NodeExtremeParametersValueType[parameteirs[i]];
+                            int index = (int)NodeExtremeParametersValueType[parameters[i]];
                             // Components that are unavailable are left out, so a component's inner
                             // dictionary may hold fewer than six entries or be empty.
                             if (rrr.IsAvailable(index))
                             {
-                                resultPart.Add(parameteirs[i], Convert.ToDouble(rrr.GetValue(index)));
+                                resultPart.Add(parameters[i], Convert.ToDouble(rrr.GetValue(index)));
                             }
                         }
                     }
