@@ -157,7 +157,7 @@ namespace Autodesk.Analytics.ADP
             var trackFactory = Service.Instance.GetTrackerFactory(ADPTrackerFactory.Name) as ADPTrackerFactory;
             // The component name is built as "DYN.<category>.<action>", the same form TrackEvent
             // reports, so the check matches the events that are sent.
-            var err= ADPDesktopSDKAPI.IsCollectionEnabled(((trackFactory.Client as ADPClient)).SessionId, "component_name", "DYN."+category+"."+action, null);
+            var err= ADPDesktopSDKAPI.IsCollectionEnabled((trackFactory.Client as ADPClient).SessionId, "component_name", "DYN."+category+"."+action, null);
             return (err==0);
         }
 

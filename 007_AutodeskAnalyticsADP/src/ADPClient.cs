@@ -158,9 +158,9 @@ namespace Autodesk.Analytics.ADP
         /// </summary>
         /// <param name="eventCategory"></param>
         /// <param name="eventName"></param>
-        /// <param name="attrbutes"></param>
+        /// <param name="attributes"></param>
         /// <returns></returns>
-        public int TrackEvent(string eventCategory, string eventName, Dictionary<string, object> attrbutes=null)
+        public int TrackEvent(string eventCategory, string eventName, Dictionary<string, object> attributes=null)
         {
             if (!Initialized)
                 return -1;
@@ -176,9 +176,9 @@ namespace Autodesk.Analytics.ADP
             comp.ComponentName = "DYN." + eventCategory + "." + eventName;
             comp.ComponentType = "waypoint";
 
-            if (attrbutes != null)
+            if (attributes != null)
             {
-                foreach (var attr in attrbutes)
+                foreach (var attr in attributes)
                 {
                     // Values are sent as strings; a null value is sent as a null attribute.
                     comp.SetComponentAttribute(attr.Key, attr.Value?.ToString());
@@ -213,7 +213,7 @@ namespace Autodesk.Analytics.ADP
                 // An invalid path makes this return -1, so nothing is reported for it.
                 extension = System.IO.Path.GetExtension(filePath);
             }
-            catch (Exception _)
+            catch (Exception)
             {
                 return -1 ;
             }

@@ -216,8 +216,8 @@ namespace Autodesk.Analytics.ADP
             description = parts.Take(51).Aggregate(new StringBuilder(),
                 (s,x) => s.AppendLine(x)).ToString();
 
-            client.TrackEvent(((AnalyticsEvent)exc).Category,
-                ((AnalyticsEvent)exc).Action, new Dictionary<string, object>
+            client.TrackEvent(exc.Category,
+                exc.Action, new Dictionary<string, object>
                 {
                     ["Frames"] = description,
                     ["IsFatal"] = exc.IsFatal

@@ -1,4 +1,3 @@
-using Autodesk.Analytics.ADP;
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -35,7 +35,7 @@ namespace Autodesk.Analytics.ADP
         /// <summary>
         /// Tracks a waypoint event
         /// </summary>
-        int TrackEvent(string eventCategory, string eventName, Dictionary<string, object> attrbutes = null);
+        int TrackEvent(string eventCategory, string eventName, Dictionary<string, object> attributes = null);
 
         /// <summary>
         /// Tracks a file event

@@ -44,7 +44,7 @@ namespace Autodesk.Analytics.Events
             if (!string.IsNullOrEmpty(ex.Message))
                 description += ex.Message + Environment.NewLine;
             if (!string.IsNullOrEmpty(ex.StackTrace))
-                description += ex.StackTrace.ToString().Replace("&", "");
+                description += ex.StackTrace.Replace("&", "");
             return description;
         }
 
