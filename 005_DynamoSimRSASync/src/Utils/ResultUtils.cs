@@ -301,7 +301,7 @@ namespace DynamoSimRSASync.Utils
             // 0.0909, ..., 0.818, 1.0, so both bar ends are always included.
             for (int i = 0; i < SyncRSACore.NumberOfDivisions; i++)
             {
-                double position = (0.0 + (i * (1.0 / SyncRSACore.NumberOfDivisions)));
+                double position = i * (1.0 / SyncRSACore.NumberOfDivisions);
                 // Forces the final sample onto the bar end instead of 10/11 ≈ 0.909.
                 if (i == SyncRSACore.NumberOfDivisions - 1)
                 {
